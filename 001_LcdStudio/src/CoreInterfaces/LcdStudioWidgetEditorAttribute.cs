@@ -1,6 +1,6 @@
 using System;
 
-namespace CoreInterfaces
+namespace LcdStudio.CoreInterfaces
 {
 	/// <summary>
 	/// Names the editor type that goes with a widget class; EditorType returns the type given to

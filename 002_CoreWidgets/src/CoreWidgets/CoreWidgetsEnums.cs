@@ -2,7 +2,7 @@ namespace CoreWidgets
 {
 	public enum SizeMode
 	{
-		SchrinkToFit = 0,
+		FitToSize = 0,
 		RealSize = 1,
 	};
 

@@ -7,7 +7,6 @@ using System.Xml.Serialization;
 using System.IO;
 using System.Drawing.Imaging;
 using LcdStudio.Base;
-using LcdStudio.Plugins.Widgets.Interfaces;
 using LcdStudio.CoreInterfaces;
 using LcdStudio.Core.Services;
 
@@ -88,7 +87,7 @@ namespace CoreWidgets
             
             // In render mode only the prebuilt frames are needed, so the source picture is
             // released.
-            if (mode == RunMode.Render && Image != null)
+            if (mode == RunMode.Playlist && Image != null)
             {
                 Image.Dispose();
                 Image = null;

@@ -11,7 +11,6 @@ using System.Drawing.Text;
 using LcdStudio.Core;
 using LcdStudio.Core.InternalPlugins;
 using LcdStudio.Core.Data;
-using LcdStudio.Core.Commands;
 using LcdStudio.Core.Designer;
 using LcdStudio.Base;
 using LcdStudio.CoreInterfaces;

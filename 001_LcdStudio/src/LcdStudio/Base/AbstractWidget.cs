@@ -14,6 +14,7 @@ using System.Drawing.Design;
 using System.Xml.Serialization;
 using System.ComponentModel;
 using CorePlugins.Gui;
+using DisplayNameAttribute = CorePlugins.BaseClasses.Widget.DisplayNameAttribute;
 
 namespace LcdStudio.Base
 {
@@ -158,7 +159,7 @@ namespace LcdStudio.Base
 					{
 						_Rect = value; 
 						_Canvas = new Bitmap(_Rect.Width,_Rect.Height, System.Drawing.Imaging.PixelFormat.Format32bppArgb);
-						if (_RunMode==RunMode.Designer) 
+						if (_RunMode==RunMode.Design) 
 						{
 							lock (_Canvas)
 							{

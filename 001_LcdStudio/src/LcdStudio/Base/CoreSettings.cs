@@ -25,6 +25,7 @@ namespace LcdStudio.Base
 					ColorOn = System.Drawing.Color.White;
 					ColorOff = System.Drawing.Color.Transparent;
 					ColorBackGround  = System.Drawing.Color.Blue;
+					PostColorsChanged();
 					return;
 				}
 
@@ -49,10 +50,17 @@ namespace LcdStudio.Base
 						ColorBackGround  = System.Drawing.Color.LightGray;
 						break;
 				}
-					
+				PostColorsChanged();
 				
 			}
 			
+		}
+
+		private void PostColorsChanged()
+		{
+			IEventService events = (IEventService)ServiceManager.GetService(typeof(IEventService));
+			if (events!=null)
+				events.PostEvent(new CorePlugins.Gui.ColorsChanged(this));
 		}
 	}
 }

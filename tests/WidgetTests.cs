@@ -1,0 +1,229 @@
+using System;
+using System.Collections;
+using System.Drawing;
+using System.Drawing.Imaging;
+using System.IO;
+using System.Text;
+using System.Threading;
+using System.Windows.Forms;
+using CoreInterfaces;
+using CoreWidgets;
+using LcdStudio.Base;
+using LcdStudio.Core.Designer;
+using LcdStudio.CoreInterfaces;
+using Xunit;
+
+namespace Tests
+{
+	public class WidgetTests
+	{
+		static ImageRender Image(Image picture, int width, int height)
+		{
+			ImageRender image = new ImageRender();
+			image.SetRunMode(RunMode.Design);
+			image.Width = width;
+			image.Height = height;
+			image.Picture = picture;
+			return image;
+		}
+
+		[Fact]
+		public void AnAnimatedGifPlaysItsFramesWithTheirDelaysAndLoopCountAndAValuePicksTheFrame()
+		{
+			IDataService data = Env.Widgets();
+			Image gif = System.Drawing.Image.FromFile(Env.DataFile("frames.gif"));
+			Assert.Equal(3, ImgTools.GetFrameCount(gif));
+			Assert.Equal(new int[] { 50, 100, 150 }, new int[] { ImgTools.IntGetFrameTime(gif, 0), ImgTools.IntGetFrameTime(gif, 1), ImgTools.IntGetFrameTime(gif, 2) });
+			Assert.Equal(0, ImgTools.GetLoopCount(gif));
+			ImageRender image = Image(gif, 8, 8);
+			image.Render();
+			Assert.True(Env.Lit(image.Canvas, 0, 0));
+			image.Render();
+			Assert.False(Env.Lit(image.Canvas, 0, 0));
+			Thread.Sleep(120);
+			image.Render();
+			image.Render();
+			Assert.True(Env.Lit(image.Canvas, 0, 0) && !Env.Lit(image.Canvas, 7, 0));
+			Thread.Sleep(170);
+			image.Render();
+			image.Render();
+			Assert.True(Env.Lit(image.Canvas, 7, 0));
+
+			data.RegisterVariable("frame", "Test", 0, 3);
+			data.SetValue("frame", 1.5);
+			image.DataKey = "frame";
+			image.Render();
+			Assert.False(Env.Lit(image.Canvas, 0, 0));
+			image.Dispose();
+		}
+
+		static string Pattern(Bitmap canvas)
+		{
+			StringBuilder s = new StringBuilder();
+			for (int y = 0; y < canvas.Height; y++)
+			{
+				for (int x = 0; x < canvas.Width; x++)
+				{
+					Assert.True(canvas.GetPixel(x, y).A == 0 || Env.Lit(canvas, x, y));
+					s.Append(Env.Lit(canvas, x, y) ? '1' : '0');
+				}
+			}
+			return s.ToString();
+		}
+
+		[Fact]
+		public void EachDitherStyleGivesTwoColoursInItsOwnPatternAndInvertFlipsIt()
+		{
+			Env.Widgets();
+			Bitmap gradient = new Bitmap(16, 16);
+			for (int y = 0; y < 16; y++)
+				for (int x = 0; x < 16; x++)
+					gradient.SetPixel(x, y, Color.FromArgb(x * 16 + y, x * 16 + y, x * 16 + y));
+			ImageRender image = Image(gradient, 16, 16);
+			System.Collections.Generic.List<string> patterns = new System.Collections.Generic.List<string>();
+			foreach (DitherStyle style in Enum.GetValues(typeof(DitherStyle)))
+			{
+				image.Dithering = style;
+				image.Invert = false;
+				image.Render();
+				string plain = Pattern(image.Canvas);
+				image.Invert = true;
+				image.Render();
+				Assert.Equal(plain.Replace('1', 'x').Replace('0', '1').Replace('x', '0'), Pattern(image.Canvas));
+				Assert.DoesNotContain(plain, patterns);
+				patterns.Add(plain);
+			}
+			image.Dispose();
+		}
+
+		[Fact]
+		public void ABitImageDrawsBackTheLitPixelsOfItsBitmap()
+		{
+			Env.Widgets();
+			Bitmap source = new Bitmap(10, 3);
+			for (int y = 0; y < 3; y++)
+				for (int x = 0; x < 10; x++)
+					source.SetPixel(x, y, (x * 3 + y) % 4 == 0 ? CoreSettings.ColorOn : CoreSettings.ColorOff);
+			Bitmap drawn = new Bitmap(10, 3);
+			new BitImage(source).Draw(drawn);
+			for (int y = 0; y < 3; y++)
+				for (int x = 0; x < 10; x++)
+					Assert.Equal(Env.Lit(source, x, y), Env.Lit(drawn, x, y));
+		}
+
+		[Fact]
+		public void ABitmappedBarFillsAsManyTilesOfItsTemplateAsItsValueGives()
+		{
+			IDataService data = Env.Widgets();
+			string dir = Path.Combine(Path.GetTempPath(), "bartemplate");
+			Directory.CreateDirectory(dir);
+			Bitmap template = new Bitmap(6, 4);
+			for (int y = 0; y < 4; y++)
+				for (int x = 0; x < 6; x++)
+					template.SetPixel(x, y, x < 2 ? Color.Black : Color.White);
+			template.Save(Path.Combine(dir, "bar.png"), ImageFormat.Png);
+			File.WriteAllLines(Path.Combine(dir, "test.bar"), new string[] { "bar.png", "2", "4", "3", "5", "0", "2" });
+			data.RegisterVariable("level", "Test", 0, 100);
+			data.SetValue("level", 50.0);
+			ImageBar bar = new ImageBar();
+			bar.BarTemplate = Path.Combine(dir, "test.bar");
+			bar.DataKey = "level";
+			bar.Render();
+			Assert.Equal(2 + 15 * 2, Env.LitCount(bar.Canvas, new Rectangle(0, 1, 64, 1)));
+			Assert.True(Env.Lit(bar.Canvas, 31, 1) && !Env.Lit(bar.Canvas, 32, 1));
+		}
+
+		[Fact]
+		public void AWaveFrontObjectIsDrawnFromItsFile()
+		{
+			Env.Widgets();
+			WaveFrontRenderer model = new WaveFrontRenderer();
+			model.FileName = Path.Combine(Path.GetTempPath(), "missing.obj");
+			model.Render();
+			Assert.True(Env.Lit(model.Canvas, 0, 0) && Env.Lit(model.Canvas, 32, 16));
+			string file = Path.Combine(Path.GetTempPath(), "square.obj");
+			File.WriteAllLines(file, new string[] { "v -1 -1 0", "v 1 -1 0", "v 1 1 0", "v -1 1 0", "f 1 2 3 4" });
+			model.FileName = file;
+			model.Render();
+			Assert.False(Env.Lit(model.Canvas, 0, 0));
+			Assert.True(Env.LitCount(model.Canvas, new Rectangle(16, 0, 32, 32)) > 20);
+		}
+
+		/// <summary>
+		/// Loads the plug-in into a designer toolbox in an application domain whose configuration
+		/// file sets EnableWaveFront to "42", since the running one keeps the value it read first.
+		/// </summary>
+		public class WaveFrontEnabled : MarshalByRefObject
+		{
+			public string[] Load()
+			{
+				Env.Widgets();
+				DesignerForm toolbox = new DesignerForm();
+				ServiceManager.AddService(toolbox);
+				Env.Get<IPluginService>().Load(typeof(CoreWidgets.CoreWidgets), "CoreWidgets");
+				ArrayList items = new ArrayList();
+				foreach (TreeNode item in toolbox.Items)
+					items.Add(item.Text + ":" + (item.ImageIndex > 0 && item.ImageIndex < toolbox.ImageList.Images.Count));
+				items.Add("icons:" + toolbox.ImageList.Images.Count);
+				ServiceManager.UnloadAllServices(false);
+				toolbox.Dispose();
+				return (string[])items.ToArray(typeof(string));
+			}
+		}
+
+		[Fact]
+		public void ThePluginFillsTheToolboxWithItsWidgetsAndIconsAndTheWaveFrontItemWhenEnabled()
+		{
+			string config = Path.Combine(Path.GetTempPath(), "wavefront.config");
+			File.WriteAllText(config, "<configuration><appSettings><add key=\"EnableWaveFront\" value=\"42\"/></appSettings></configuration>");
+			AppDomainSetup setup = new AppDomainSetup();
+			setup.ApplicationBase = AppDomain.CurrentDomain.BaseDirectory;
+			setup.ConfigurationFile = config;
+			AppDomain domain = AppDomain.CreateDomain("WaveFront", null, setup);
+			try
+			{
+				WaveFrontEnabled loader = (WaveFrontEnabled)domain.CreateInstanceAndUnwrap(typeof(WaveFrontEnabled).Assembly.FullName, typeof(WaveFrontEnabled).FullName);
+				Assert.Equal(new string[] { "Image:True", "Web Image:True", "Clock:True", "Gauge:True", "TTF:True", "Historic data plotter:True",
+					"Bar:True", "Bitmapped Bar:True", "Pie:True", "3d WaveFront Object:True", "icons:11" }, loader.Load());
+			}
+			finally
+			{
+				AppDomain.Unload(domain);
+			}
+		}
+
+		static T Find<T>(Control parent, int index) where T : Control
+		{
+			foreach (Control c in parent.Controls)
+			{
+				if (c is IFriendlyEditor)
+					return Find<T>(c, index);
+				if (c is T && index-- == 0)
+					return (T)c;
+			}
+			return null;
+		}
+
+		[Fact]
+		public void TheEditorPanelOfTheSelectedWidgetWritesItsChangesToIt()
+		{
+			Env.Widgets();
+			DesignerForm designer = new DesignerForm();
+			Control editors = designer.Controls[2];
+			BarRenderer bar = (BarRenderer)designer.AddWidget(typeof(BarRenderer));
+			Find<ComboBox>(editors, 0).SelectedItem = BarStyle.LeftToRight;
+			Find<CheckBox>(editors, 1).Checked = true;
+			Assert.Equal(BarStyle.LeftToRight, bar.Style);
+			Assert.True(bar.Invert);
+			ClockRenderer clock = (ClockRenderer)designer.AddWidget(typeof(ClockRenderer));
+			Find<CheckBox>(editors, 2).Checked = false;
+			Assert.False(clock.ShowSeconds);
+			TtfRenderer ttf = (TtfRenderer)designer.AddWidget(typeof(TtfRenderer));
+			Find<TextBox>(editors, 0).Text = "Hello";
+			Find<ComboBox>(editors, 0).SelectedItem = ScrollDirection.Vertical;
+			Assert.Equal("Hello", ttf.Text);
+			Assert.Equal(ScrollDirection.Vertical, ttf.ScrollDirection);
+			designer.Dispose();
+		}
+	}
+}
