@@ -109,6 +109,26 @@ namespace Tests
 			return n;
 		}
 
+		/// <summary>
+		/// Pixels drawn on at all; text is drawn smoothed under Mono, so not all in ColorOn.
+		/// </summary>
+		public static int Inked(Bitmap b, Rectangle r)
+		{
+			return Pattern(b.Clone(r, b.PixelFormat)).Replace("0", "").Length;
+		}
+
+		/// <summary>
+		/// The canvas as a string of 1 (drawn on) and 0 (untouched), row by row.
+		/// </summary>
+		public static string Pattern(Bitmap b)
+		{
+			System.Text.StringBuilder s = new System.Text.StringBuilder();
+			for (int y = 0; y < b.Height; y++)
+				for (int x = 0; x < b.Width; x++)
+					s.Append(b.GetPixel(x, y).A > 0 ? '1' : '0');
+			return s.ToString();
+		}
+
 		public static string DataFile(string name)
 		{
 			return Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "data", name);

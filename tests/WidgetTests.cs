@@ -3,7 +3,6 @@ using System.Collections;
 using System.Drawing;
 using System.Drawing.Imaging;
 using System.IO;
-using System.Text;
 using System.Threading;
 using System.Windows.Forms;
 using CoreInterfaces;
@@ -57,20 +56,6 @@ namespace Tests
 			image.Dispose();
 		}
 
-		static string Pattern(Bitmap canvas)
-		{
-			StringBuilder s = new StringBuilder();
-			for (int y = 0; y < canvas.Height; y++)
-			{
-				for (int x = 0; x < canvas.Width; x++)
-				{
-					Assert.True(canvas.GetPixel(x, y).A == 0 || Env.Lit(canvas, x, y));
-					s.Append(Env.Lit(canvas, x, y) ? '1' : '0');
-				}
-			}
-			return s.ToString();
-		}
-
 		[Fact]
 		public void EachDitherStyleGivesTwoColoursInItsOwnPatternAndInvertFlipsIt()
 		{
@@ -86,14 +71,22 @@ namespace Tests
 				image.Dithering = style;
 				image.Invert = false;
 				image.Render();
-				string plain = Pattern(image.Canvas);
+				string plain = TwoColourPattern(image.Canvas);
 				image.Invert = true;
 				image.Render();
-				Assert.Equal(plain.Replace('1', 'x').Replace('0', '1').Replace('x', '0'), Pattern(image.Canvas));
+				Assert.Equal(plain.Replace('1', 'x').Replace('0', '1').Replace('x', '0'), TwoColourPattern(image.Canvas));
 				Assert.DoesNotContain(plain, patterns);
 				patterns.Add(plain);
 			}
 			image.Dispose();
+		}
+
+		static string TwoColourPattern(Bitmap canvas)
+		{
+			for (int y = 0; y < canvas.Height; y++)
+				for (int x = 0; x < canvas.Width; x++)
+					Assert.True(canvas.GetPixel(x, y).A == 0 || Env.Lit(canvas, x, y));
+			return Env.Pattern(canvas);
 		}
 
 		[Fact]

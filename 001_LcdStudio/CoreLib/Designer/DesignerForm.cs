@@ -318,6 +318,8 @@ namespace LcdStudio.Core.Designer
 					hit = widget;
 			}
 			SelectWidget(hit);
+			// The preview takes no focus; moving it off the grid lets Delete reach the design.
+			_Toolbox.Focus();
 		}
 
 		private void ToolboxDoubleClick(object sender, EventArgs e)

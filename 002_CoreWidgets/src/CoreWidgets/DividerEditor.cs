@@ -69,8 +69,6 @@ namespace CoreWidgets
                         switch (_box.SelectedIndex)
                         {
                             case 0:
-                                // These assign boxed ints rather than doubles, so the returned
-                                // value's runtime type differs from the double that came in.
                                 value = 1024;
                                 break;
                             case 1:
@@ -90,6 +88,8 @@ namespace CoreWidgets
                                 value = 8 * 1024 * 1024;
                                 break;
                         }
+                        // The property is a double, so the divisor goes back as one.
+                        value = Convert.ToDouble(value);
                     }
                     EditorService.CloseDropDown();
                 }
