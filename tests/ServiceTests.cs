@@ -20,9 +20,13 @@ namespace Tests
 			Assert.IsType<CoreService>(ServiceManager.GetService(typeof(ICoreService)));
 			Assert.IsType<PluginService>(ServiceManager.GetService(typeof(IPluginService)));
 			Assert.Equal("LcdStudio", Env.Get<IConfigurationService>().Settings.DocumentElement.Name);
+			ServiceManager.RemoveService((ILcdService)ServiceManager.GetService(typeof(IPluginService)));
+			Assert.Null(ServiceManager.GetService(typeof(IPluginService)));
 			ServiceManager.UnloadAllServices(false);
 			Assert.Empty(ServiceManager.GetServices());
 			Assert.True(File.Exists(ConfigurationService.FileName));
+			ServiceManager.UnloadAllServices(true);
+			Assert.NotNull(ServiceManager.GetService(typeof(ICoreService)));
 		}
 
 		int _Heard;

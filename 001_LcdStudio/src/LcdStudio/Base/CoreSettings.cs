@@ -2,7 +2,8 @@
  * Picks the preview colours for lit pixels, unlit pixels and background from the color attribute
  * of the Preview element in the configuration settings. It stores them in static fields shared by
  * every instance. With no Preview element white on blue is used, and the values 1 and 2 give black
- * on green-yellow and black on light grey.
+ * on green-yellow and black on light grey. Once the colours are set, a ColorsChanged event is
+ * posted.
  */
 using System.Xml;
 using LcdStudio.CoreInterfaces;
@@ -50,8 +51,8 @@ namespace LcdStudio.Base
 						ColorBackGround  = System.Drawing.Color.LightGray;
 						break;
 				}
+					
 				PostColorsChanged();
-				
 			}
 			
 		}
