@@ -110,20 +110,24 @@ namespace Tests
 			IDataService data = Env.Widgets();
 			string dir = Path.Combine(Path.GetTempPath(), "bartemplate");
 			Directory.CreateDirectory(dir);
-			Bitmap template = new Bitmap(6, 4);
-			for (int y = 0; y < 4; y++)
-				for (int x = 0; x < 6; x++)
-					template.SetPixel(x, y, x < 2 ? Color.Black : Color.White);
+			// Left cap 0-2 and right cap 27-29 black, clear tile 3-5 white under a black top row,
+			// filled tile 6-8 black.
+			Bitmap template = new Bitmap(30, 8);
+			for (int y = 0; y < 8; y++)
+				for (int x = 0; x < 30; x++)
+					template.SetPixel(x, y, x < 3 || (x >= 6 && x < 9) || x >= 27 || (y == 0 && x < 6) ? Color.Black : Color.White);
 			template.Save(Path.Combine(dir, "bar.png"), ImageFormat.Png);
-			File.WriteAllLines(Path.Combine(dir, "test.bar"), new string[] { "bar.png", "2", "4", "3", "5", "0", "2" });
+			File.WriteAllLines(Path.Combine(dir, "test.bar"), new string[] { "bar.png", "3", "27", "3", "6", "6", "9" });
 			data.RegisterVariable("level", "Test", 0, 100);
 			data.SetValue("level", 50.0);
 			ImageBar bar = new ImageBar();
 			bar.BarTemplate = Path.Combine(dir, "test.bar");
 			bar.DataKey = "level";
 			bar.Render();
-			Assert.Equal(2 + 15 * 2, Env.LitCount(bar.Canvas, new Rectangle(0, 1, 64, 1)));
-			Assert.True(Env.Lit(bar.Canvas, 31, 1) && !Env.Lit(bar.Canvas, 32, 1));
+			// 58 columns between the caps hold 19 tiles, 9 of them filled; the right cap follows at 60.
+			Assert.Equal(3 + 9 * 3 + 3, Env.LitCount(bar.Canvas, new Rectangle(0, 1, 64, 1)));
+			Assert.True(Env.Lit(bar.Canvas, 29, 1) && !Env.Lit(bar.Canvas, 30, 1) && Env.Lit(bar.Canvas, 60, 1));
+			Assert.Equal(63, Env.LitCount(bar.Canvas, new Rectangle(0, 0, 64, 1)));
 		}
 
 		[Fact]

@@ -26,7 +26,7 @@ namespace CoreWidgets
                 {
                     // reflect to modify behaviour
                     Type type = typeof(ImageEditor);
-                    FieldInfo field = type.GetField("fileDialog", BindingFlags.NonPublic | BindingFlags.Instance | BindingFlags.DeclaredOnly);
+                    FieldInfo field = type.GetField("fileDialog", BindingFlags.NonPublic | BindingFlags.Instance | BindingFlags.DeclaredOnly) ?? type.GetField("openDialog", BindingFlags.NonPublic | BindingFlags.Instance | BindingFlags.DeclaredOnly);
                     OpenFileDialog ob = (OpenFileDialog)field.GetValue(this); // "this" - if being called from the class
                     string FileName = ob.FileNames[0];
 

@@ -106,7 +106,7 @@ namespace WindowsFormsApplication6
                 _LeftImage = new Bitmap(_Left, _BaseImage.Height);
                 Graphics g = Graphics.FromImage(_LeftImage);
 
-                g.DrawImageUnscaled(_BaseImage, 0, 0, _Left, _BaseImage.Height);
+                g.DrawImageUnscaled(_BaseImage, 0, 0);
                 g.Dispose();
 
                 _RightImage = new Bitmap(_BaseImage.Width - _right, _BaseImage.Height);
@@ -114,19 +114,19 @@ namespace WindowsFormsApplication6
 
                 // A negative x shifts the base image so the slice's first column lands at 0 in the
                 // new bitmap.
-                g.DrawImageUnscaled(_BaseImage, -_right, 0, _Left, _BaseImage.Height);
+                g.DrawImageUnscaled(_BaseImage, -_right, 0);
                 g.Dispose();
 
                 _MiddleClear = new Bitmap(_ClearEnd - _ClearStart, _BaseImage.Height);
                 g = Graphics.FromImage(_MiddleClear);
 
-                g.DrawImageUnscaled(_BaseImage, -(_ClearStart), 0, _Left, _BaseImage.Height);
+                g.DrawImageUnscaled(_BaseImage, -(_ClearStart), 0);
                 g.Dispose();
 
                 _MiddleFill = new Bitmap(_FilledEnd - _FilledStart, _BaseImage.Height);
                 g = Graphics.FromImage(_MiddleFill);
 
-                g.DrawImageUnscaled(_BaseImage, -(_FilledStart), 0, _Left, _BaseImage.Height);
+                g.DrawImageUnscaled(_BaseImage, -(_FilledStart), 0);
                 g.Dispose();
                 
             }
