@@ -15,11 +15,26 @@ namespace Tests
 {
 	public class ProgramTests
 	{
+		/// <summary>
+		/// A window part whose second label is made only later, so its field is still null.
+		/// </summary>
+		class Part
+		{
+			private Label _Shown = new Label();
+			private Label _NotMadeYet = null;
+
+			public Part()
+			{
+				_Shown.Text = "Shown";
+			}
+		}
+
 		[Fact]
 		public void StartsWithCoreWidgetsInTheToolboxAndStoresItsStringsAtExit()
 		{
 			Env.Core(Env.Settings);
 			File.Delete(CoreService.StringsFile);
+			StringManager.Localize(new Part());
 			ArrayList names = new ArrayList();
 			Env.RunProgram(delegate(LcdStudio.Core.Designer.DesignerForm form)
 			{
@@ -29,6 +44,7 @@ namespace Tests
 			});
 			Assert.Equal(new string[] { "Image", "Web Image", "Clock", "Gauge", "TTF", "Historic data plotter", "Bar", "Bitmapped Bar", "Pie" }, names.ToArray());
 			Assert.Contains("lcdstudio.core.designer.designerform.text", File.ReadAllText(CoreService.StringsFile));
+			Assert.Contains("label _showntext", File.ReadAllText(CoreService.StringsFile));
 			Assert.Null(ServiceManager.GetService(typeof(IPluginService)));
 		}
 
@@ -47,6 +63,10 @@ namespace Tests
 				item.TreeView.SelectedNode = item;
 				Call(form, "ToolboxDoubleClick", null, EventArgs.Empty);
 				BarRenderer bar = (BarRenderer)form.Selected;
+				Bitmap replaced = bar.Canvas;
+				bar.Width = 40;
+				Assert.Throws<ArgumentException>(delegate { return replaced.Width; });
+				bar.Width = 64;
 				bar.X = 10;
 				form.RenderAll();
 				Bitmap screen = form.Compose();
@@ -70,6 +90,9 @@ namespace Tests
 
 				TtfRenderer ttf = (TtfRenderer)form.AddWidget(typeof(TtfRenderer));
 				Assert.InRange(ttf.Height, 1, 20);
+				ttf.Y = 38;
+				ttf.AfterDrop();
+				Assert.Equal(43, ttf.Y + ttf.Height);
 			});
 		}
 

@@ -1,6 +1,7 @@
 using System;
 using System.Drawing;
 using System.Drawing.Imaging;
+using System.Globalization;
 using System.IO;
 using System.Net;
 using System.Net.Sockets;
@@ -103,6 +104,14 @@ namespace Tests
 			Thread.Sleep(60);
 			plain.Render();
 			Assert.NotEqual(before, Env.Pattern(plain.Canvas));
+
+			plain.ScrollSpeed = 0;
+			foreach (ScrollDirection direction in new ScrollDirection[] { ScrollDirection.Horizontal, ScrollDirection.Vertical })
+			{
+				plain.ScrollDirection = direction;
+				plain.Render();
+				Assert.True(Env.Inked(plain.Canvas, new Rectangle(0, 0, 64, 32)) > 10);
+			}
 		}
 
 		[Fact]
@@ -118,6 +127,35 @@ namespace Tests
 			plotter.Reset();
 			Assert.True(Env.WaitFor(delegate { plotter.Render(); return Env.Lit(plotter.Canvas, 1, 20); }));
 			Assert.True(Env.Lit(plotter.Canvas, 62, 20) && !Env.Lit(plotter.Canvas, 1, 2));
+		}
+
+		[Fact]
+		public void ANumberGivenAsTextIsReadWithADecimalPointWhateverTheCulture()
+		{
+			IDataService data = Env.Widgets();
+			data.RegisterVariable("level", "Test", 0, 100);
+			data.SetValue("level", 25.0);
+			BarRenderer bar = new BarRenderer();
+			bar.DataKey = "level";
+			HistoricDataPlotter plotter = new HistoricDataPlotter();
+			plotter.DrawAxis = false;
+			plotter.MeasureInteval = 60000;
+			plotter.DataKey = "level";
+			CultureInfo culture = Thread.CurrentThread.CurrentCulture;
+			Thread.CurrentThread.CurrentCulture = new CultureInfo("de-DE");
+			try
+			{
+				data.SetValue("level", "10.5");
+				bar.Render();
+				plotter.Reset();
+				plotter.Render();
+			}
+			finally
+			{
+				Thread.CurrentThread.CurrentCulture = culture;
+			}
+			Assert.True(Env.Lit(bar.Canvas, 0, 31) && !Env.Lit(bar.Canvas, 0, 20));
+			Assert.True(Env.Lit(plotter.Canvas, 62, 31) && !Env.Lit(plotter.Canvas, 62, 20));
 		}
 
 		[Fact]
@@ -164,9 +202,12 @@ namespace Tests
 					while (true)
 					{
 						HttpListenerContext context = listener.GetContext();
-						context.Response.OutputStream.Write(png.ToArray(), 0, (int)png.Length);
+						// The third request fails; the refresh goes on after it.
+						if (++served == 3)
+							context.Response.StatusCode = 500;
+						else
+							context.Response.OutputStream.Write(png.ToArray(), 0, (int)png.Length);
 						context.Response.Close();
-						served++;
 					}
 				}
 				catch (Exception)
@@ -185,7 +226,7 @@ namespace Tests
 				web.Render();
 				Assert.True(Env.Lit(web.Canvas, 0, 0));
 				web.refresh = 50;
-				Assert.True(Env.WaitFor(delegate { return served >= 3; }));
+				Assert.True(Env.WaitFor(delegate { return served >= 4; }));
 				web.refresh = 0;
 			}
 			finally

@@ -1,6 +1,7 @@
 using System;
 using System.Drawing;
 using System.IO;
+using System.Threading;
 using System.Xml;
 using LcdStudio.Base;
 using LcdStudio.Core.Services;
@@ -11,6 +12,14 @@ namespace Tests
 {
 	public class ServiceTests
 	{
+		class Failing : AbstractLcdStudioService
+		{
+			public override void Unload()
+			{
+				throw new InvalidOperationException();
+			}
+		}
+
 		[Fact]
 		public void CoreServicesAreFoundByInterfaceAndGoneAfterUnloadingAll()
 		{
@@ -27,6 +36,12 @@ namespace Tests
 			Assert.True(File.Exists(ConfigurationService.FileName));
 			ServiceManager.UnloadAllServices(true);
 			Assert.NotNull(ServiceManager.GetService(typeof(ICoreService)));
+
+			ServiceManager.AddService(new Failing());
+			Thread unload = new Thread(delegate() { ServiceManager.UnloadAllServices(true); });
+			unload.IsBackground = true;
+			unload.Start();
+			Assert.True(unload.Join(5000));
 		}
 
 		int _Heard;
@@ -170,6 +185,10 @@ namespace Tests
 			Assert.Equal("changed", file.SelectSingleNode("LcdStudio/Plugins/Plugin[@ID='configured']/Options/Name").InnerText);
 			plugin = (Configured)Env.Get<IPluginService>().Load(typeof(Configured), "configured");
 			Assert.Equal("changed", ((Options)plugin.Settings).Name);
+
+			Env.Get<IConfigurationService>().Settings.SelectSingleNode("LcdStudio/Plugins/Plugin[@ID='configured']").InnerXml = "<Other/>";
+			plugin = (Configured)Env.Get<IPluginService>().Load(typeof(Configured), "configured");
+			Assert.IsType<Options>(plugin.Settings);
 		}
 
 		[Fact]

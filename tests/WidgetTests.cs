@@ -54,6 +54,21 @@ namespace Tests
 			image.Render();
 			Assert.False(Env.Lit(image.Canvas, 0, 0));
 			image.Dispose();
+
+			// Each render moves three frames on, so the frame shown alternates between the two.
+			ImageRender slow = Image(System.Drawing.Image.FromFile(Env.DataFile("slow.gif")), 8, 8);
+			data.RegisterVariable("speed", "Test", 0, 1);
+			data.SetValue("speed", 0.7);
+			slow.Affection = DataAffection.Speed;
+			slow.DataKey = "speed";
+			ArrayList shown = new ArrayList();
+			for (int i = 0; i < 4; i++)
+			{
+				slow.Render();
+				shown.Add(Env.Lit(slow.Canvas, 7, 0));
+			}
+			Assert.Equal(new object[] { true, true, false, true }, shown.ToArray());
+			slow.Dispose();
 		}
 
 		[Fact]
@@ -97,11 +112,14 @@ namespace Tests
 			for (int y = 0; y < 3; y++)
 				for (int x = 0; x < 10; x++)
 					source.SetPixel(x, y, (x * 3 + y) % 4 == 0 ? CoreSettings.ColorOn : CoreSettings.ColorOff);
-			Bitmap drawn = new Bitmap(10, 3);
-			new BitImage(source).Draw(drawn);
-			for (int y = 0; y < 3; y++)
-				for (int x = 0; x < 10; x++)
-					Assert.Equal(Env.Lit(source, x, y), Env.Lit(drawn, x, y));
+			// Also onto a narrower bitmap, which shows the left part of each row.
+			foreach (Bitmap drawn in new Bitmap[] { new Bitmap(10, 3), new Bitmap(5, 3) })
+			{
+				new BitImage(source).Draw(drawn);
+				for (int y = 0; y < 3; y++)
+					for (int x = 0; x < drawn.Width; x++)
+						Assert.Equal(Env.Lit(source, x, y), Env.Lit(drawn, x, y));
+			}
 		}
 
 		[Fact]
@@ -138,12 +156,18 @@ namespace Tests
 			model.FileName = Path.Combine(Path.GetTempPath(), "missing.obj");
 			model.Render();
 			Assert.True(Env.Lit(model.Canvas, 0, 0) && Env.Lit(model.Canvas, 32, 16));
-			string file = Path.Combine(Path.GetTempPath(), "square.obj");
-			File.WriteAllLines(file, new string[] { "v -1 -1 0", "v 1 -1 0", "v 1 1 0", "v -1 1 0", "f 1 2 3 4" });
-			model.FileName = file;
-			model.Render();
-			Assert.False(Env.Lit(model.Canvas, 0, 0));
-			Assert.True(Env.LitCount(model.Canvas, new Rectangle(16, 0, 32, 32)) > 20);
+			string[][] models = { new string[] { "v -1 -1 0", "v 1 -1 0", "v 1 1 0", "v -1 1 0", "f 1 2 3 4" },
+				new string[] { "v  -1 -1 0 ", "v\t1 -1 0", "v 1  1 0", "v -1 1\t0", "f 1 2  3 4 " } };
+			for (int i = 0; i < models.Length; i++)
+			{
+				// The second square has runs of spaces and tabs between its numbers and at line ends.
+				string file = Path.Combine(Path.GetTempPath(), "square" + i + ".obj");
+				File.WriteAllLines(file, models[i]);
+				model.FileName = file;
+				model.Render();
+				Assert.False(Env.Lit(model.Canvas, 0, 0));
+				Assert.True(Env.LitCount(model.Canvas, new Rectangle(16, 0, 32, 32)) > 20);
+			}
 		}
 
 		/// <summary>
@@ -168,11 +192,10 @@ namespace Tests
 			}
 		}
 
-		[Fact]
-		public void ThePluginFillsTheToolboxWithItsWidgetsAndIconsAndTheWaveFrontItemWhenEnabled()
+		static string[] Toolbox(string appSettings)
 		{
 			string config = Path.Combine(Path.GetTempPath(), "wavefront.config");
-			File.WriteAllText(config, "<configuration><appSettings><add key=\"EnableWaveFront\" value=\"42\"/></appSettings></configuration>");
+			File.WriteAllText(config, "<configuration><appSettings>" + appSettings + "</appSettings></configuration>");
 			AppDomainSetup setup = new AppDomainSetup();
 			setup.ApplicationBase = AppDomain.CurrentDomain.BaseDirectory;
 			setup.ConfigurationFile = config;
@@ -180,13 +203,23 @@ namespace Tests
 			try
 			{
 				WaveFrontEnabled loader = (WaveFrontEnabled)domain.CreateInstanceAndUnwrap(typeof(WaveFrontEnabled).Assembly.FullName, typeof(WaveFrontEnabled).FullName);
-				Assert.Equal(new string[] { "Image:True", "Web Image:True", "Clock:True", "Gauge:True", "TTF:True", "Historic data plotter:True",
-					"Bar:True", "Bitmapped Bar:True", "Pie:True", "3d WaveFront Object:True", "icons:11" }, loader.Load());
+				return loader.Load();
 			}
 			finally
 			{
 				AppDomain.Unload(domain);
 			}
+		}
+
+		[Fact]
+		public void ThePluginFillsTheToolboxWithItsWidgetsAndIconsAndTheWaveFrontItemWhenEnabled()
+		{
+			string[] enabled = Toolbox("<add key=\"EnableWaveFront\" value=\"42\"/>");
+			Assert.Equal(new string[] { "Image:True", "Web Image:True", "Clock:True", "Gauge:True", "TTF:True", "Historic data plotter:True",
+				"Bar:True", "Bitmapped Bar:True", "Pie:True", "3d WaveFront Object:True", "icons:11" }, enabled);
+			ArrayList without = new ArrayList(enabled);
+			without.Remove("3d WaveFront Object:True");
+			Assert.Equal((string[])without.ToArray(typeof(string)), Toolbox(""));
 		}
 
 		static T Find<T>(Control parent, int index) where T : Control

@@ -105,13 +105,14 @@ namespace CoreWidgets
             catch
             {
                 // Fallback for values that are not boxed doubles: a bool becomes 1 or 0, otherwise
-                // the text is parsed; anything else falls back to Min.
+                // the text is parsed with the invariant culture, as AcceptsData checked it;
+                // anything else falls back to Min.
                 try
                 {
                     if (LcdDataItem.Value.GetType() == typeof(bool))
                         _realvalue = (bool)LcdDataItem.Value ? 1 : 0;
                     else
-                        _realvalue = double.Parse(Data.Value.ToString());
+                        _realvalue = double.Parse(Data.Value.ToString(), CultureInfo.InvariantCulture);
                 }
                 catch
                 {
@@ -128,8 +129,9 @@ namespace CoreWidgets
 
             _realvalue -= _min;
 
-            // When Max equals Min this divides by zero and the result is NaN or infinity.
-            _realvalue /= (_max - _min);
+            // When Max equals Min the value stays 0 rather than dividing by zero.
+            if (_max != _min)
+                _realvalue /= (_max - _min);
 
 
             if (_FallOff != 0)

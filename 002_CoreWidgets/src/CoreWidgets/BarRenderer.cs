@@ -16,16 +16,13 @@ namespace CoreWidgets
         private BarStyle _Style = BarStyle.BottomToTop;
         private bool _Invert = false;
 
-        /// <summary>
-        /// Changing Border does not call SetDirty, so the widget is not redrawn until something
-        /// else marks it dirty.
-        /// </summary>
         public bool Border
         {
             get { return _Border; }
             set
             {
                 _Border = value;
+                base.SetDirty(); 
             }
         }
 
@@ -83,12 +80,13 @@ namespace CoreWidgets
                 g.Clear(_Invert ? CoreSettings.ColorOn : CoreSettings.ColorOff); 
             }
 
-            // The border is always drawn in ColorOn, so with Invert set it is drawn in the same
-            // color as the background.
+            // The border is drawn in the fill's colour, so with Invert set it stands out from the
+            // background.
             if (_Border)
             {
-                Pen p = new Pen(CoreSettings.ColorOn);
+                Pen p = new Pen(_Invert ? CoreSettings.ColorOff : CoreSettings.ColorOn);
                 g.DrawRectangle(p, 0,0,Width  -1, Height -1);
+                p.Dispose();
             }
 
             switch (_Style)
@@ -122,6 +120,7 @@ namespace CoreWidgets
                     g.FillRectangle(b, 0, (int)(Height / 2 - length), Width, (int)(length * 2));
                     break;
             }
+            b.Dispose();
             g.Dispose();
         }
     }

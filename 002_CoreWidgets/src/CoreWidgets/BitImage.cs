@@ -97,7 +97,7 @@ namespace CoreWidgets
                 byte currbyte = _RawData[0];
                 for (int y = 0; y < height; y++)
                 {
-                    for (int x = 0; x < width; x++)
+                    for (int x = 0; x < _Width; x++)
                     {
 
                         // The bit position does not reset at row ends, so rows are packed with no
@@ -116,7 +116,8 @@ namespace CoreWidgets
                                 Console.WriteLine("WTF");
                             }
                         }
-                        if ((currbyte & currBitMask) == currBitMask)
+                        // Bits past the destination's right edge are read but not drawn.
+                        if (x < width && (currbyte & currBitMask) == currBitMask)
                         {
                             (*fb[x, y]) = c;
 

@@ -161,7 +161,7 @@ namespace CoreWidgets
             PointF tip = new PointF((float)((double)fCenterX + (double)fLength * Math.Sin((double)fRadians)), (float)((double)fCenterY - (double)fLength * Math.Cos((double)fRadians)));
             PointF tail = new PointF((float)((double)fCenterX - (double)fThickness * 4.0 * Math.Sin((double)fRadians)), (float)((double)fCenterY + (double)fThickness * 4.0 * Math.Cos((double)fRadians)));
             PointF[] ptsTriangle = new PointF[] { side1, tail, side2, tip };
-            g.FillPolygon(new SolidBrush(color), ptsTriangle);
+            using (SolidBrush brush = new SolidBrush(color)) g.FillPolygon(brush, ptsTriangle);
         }
 
 
@@ -190,7 +190,7 @@ namespace CoreWidgets
             // draw in the off colour so they stay visible on it.
             if (_invertCircle)
             {
-                g.FillEllipse(new SolidBrush(CoreSettings.ColorOn),
+                using (SolidBrush face = new SolidBrush(CoreSettings.ColorOn)) g.FillEllipse(face,
                     new Rectangle(0, 0, rect.Width - 1, rect.Height - 1));
             }
             else if (_circle)
@@ -261,8 +261,8 @@ namespace CoreWidgets
             // SecondsArmlength.
             if (_ShowSeconds)
             {
-                g.DrawLine(
-                    new Pen(clock, Height / 150F),
+                using (Pen seconds = new Pen(clock, Height / 150F)) g.DrawLine(
+                    seconds,
                     (float)(CenterX - ((SecondsArmlength / 9) * Math.Sin(angleSecond))),
                     (float)(CenterY + ((SecondsArmlength / 9) * Math.Cos(angleSecond))),
                     (float)(CenterX + (SecondsArmlength * Math.Sin(angleSecond))),
@@ -314,10 +314,10 @@ namespace CoreWidgets
                             string test_string = hour.ToString();
 
                             Font _actualfont;
-                            // The scaled font size is Width/15 in integer division. A width below
-                            // 15 gives size 0, which the Font constructor rejects.
+                            // The scaled font size is Width/15 in integer division, and at least 1
+                            // on a widget narrower than 15, since the Font constructor rejects 0.
                             if (_ScaleFont)
-                                _actualfont = new Font(_font.FontFamily, (Width/15), _font.Style);
+                                _actualfont = new Font(_font.FontFamily, Math.Max(1, Width/15), _font.Style);
                             else
                                 _actualfont = _font;
 
@@ -343,10 +343,15 @@ namespace CoreWidgets
                             {
                                 Console.WriteLine(exc);
                             }
+                            _brush.Dispose();
+                            if (_ScaleFont)
+                                _actualfont.Dispose();
                         }
                     }
                 }
             }
+            p.Dispose();
+            p_background.Dispose();
             g.Dispose();
         }
     }

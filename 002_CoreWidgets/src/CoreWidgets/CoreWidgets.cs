@@ -32,9 +32,9 @@ namespace CoreWidgets
         /// </summary>
         public System.Drawing.Image GetImageResource(string name)
         {
-            System.IO.Stream stream = this.GetType().Assembly.GetManifestResourceStream(name);
-            Icon i = new Icon(stream, 32, 32);
-            return i.ToBitmap();
+            using (System.IO.Stream stream = this.GetType().Assembly.GetManifestResourceStream(name))
+            using (Icon i = new Icon(stream, 32, 32))
+                return i.ToBitmap();
         }
 
         public override void Initialize(XmlNode configNode)
@@ -55,11 +55,9 @@ namespace CoreWidgets
             Image bar = GetImageResource("CoreWidgets.bar.ico");
             Image pie = GetImageResource("CoreWidgets.Pie.ico");
 
-            AppSettingsReader settingsReader = new AppSettingsReader();
-
             // The 3D WaveFront item is listed only when the appSettings key EnableWaveFront has
-            // the value "42". AppSettingsReader throws if the key is absent.
-            bool enableWaveFront = ((string)settingsReader.GetValue("EnableWaveFront", typeof(string)) == "42");
+            // the value "42"; an absent key leaves it out.
+            bool enableWaveFront = (ConfigurationManager.AppSettings["EnableWaveFront"] == "42");
 
             if (toolboxView != null)
             {

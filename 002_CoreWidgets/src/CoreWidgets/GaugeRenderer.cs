@@ -127,6 +127,7 @@ namespace CoreWidgets
             int _pos_y = (int)(centery + _outer_y * Math.Sin(Math.PI / 180 * _deg));
 
             g.DrawLine(p, centerx, centery, _pos_x, _pos_y);
+            p.Dispose();
             // This disposes the Graphics that Render created.
             g.Dispose();
             return;
@@ -145,7 +146,7 @@ namespace CoreWidgets
             PointF tip = new PointF((float)((double)fCenterX + (double)fLength * System.Math.Sin((double)fRadians)), (float)((double)fCenterY - (double)fLength * System.Math.Cos((double)fRadians)));
             PointF tail = new PointF((float)((double)fCenterX - (double)fThickness * 4.0 * System.Math.Sin((double)fRadians)), (float)((double)fCenterY + (double)fThickness * 4.0 * System.Math.Cos((double)fRadians)));
             PointF[] ptsTriangle = new PointF[] { side1, tail, side2, tip };
-            g.FillPolygon(new SolidBrush(color), ptsTriangle);
+            using (SolidBrush brush = new SolidBrush(color)) g.FillPolygon(brush, ptsTriangle);
         }
 
         /// <summary>
@@ -204,7 +205,7 @@ namespace CoreWidgets
 
             DrawPolygon(CenterX, CenterY, hourArmThickness, hourArmLength,
               needle, (float)angle, g);
-
+            p.Dispose();
         }
 
         /// <summary>
@@ -222,6 +223,8 @@ namespace CoreWidgets
                     RenderType2(g);
                     break;
             }
+            // Type1 has already disposed it; a second Dispose does nothing.
+            g.Dispose();
         }
     }
 }

@@ -172,8 +172,8 @@ namespace CoreWidgets
         }
 
         /// <summary>
-        /// Reads the bound value as a double. If a direct unbox fails it parses the text, and if
-        /// that fails too it falls back to Min.
+        /// Reads the bound value as a double. If a direct unbox fails it parses the text with the
+        /// invariant culture, and if that fails too it falls back to Min.
         /// </summary>
         private double _realvalue
         {
@@ -190,7 +190,7 @@ namespace CoreWidgets
                 {
                     try
                     {
-                        return double.Parse(Data.Value.ToString());
+                        return double.Parse(Data.Value.ToString(), System.Globalization.CultureInfo.InvariantCulture);
                     }
                     catch
                     {
@@ -226,7 +226,7 @@ namespace CoreWidgets
                 return DataList.Count;
             }
             // Resizing keeps the newest samples at the end and pads the front with zeros. For
-            // example, going from 20 to 10 points keeps the old indices 11..19. Values of zero or
+            // example, going from 20 to 10 points keeps the old indices 10..19. Values of zero or
             // less throw.
             set
             {
@@ -240,7 +240,7 @@ namespace CoreWidgets
                         {
                             double x = 0;
                             int pos = i - dx;
-                            if (pos > 0)
+                            if (pos >= 0)
                                 x = (double)DataList[pos];
                             a.Add(x);
                         }
@@ -300,12 +300,13 @@ namespace CoreWidgets
         {
             if (Height == 0) return;
             // In manual bar mode the point count follows the canvas. For example, a width of 100
-            // with bars 4 wide and 1 apart gives 20 points.
+            // with bars 4 wide and 1 apart gives 20 points; a canvas narrower than one bar keeps
+            // the count it has.
             if (_DrawMode == Mode.Manual_Bars)
             {
                 int _Maxpoints = ((_BarSpace + _BarWidth));
                 _Maxpoints = (rect.Width) / _Maxpoints;
-                if (_Maxpoints != MeasuringPoints)
+                if (_Maxpoints > 0 && _Maxpoints != MeasuringPoints)
                     MeasuringPoints = _Maxpoints;
             }
 
@@ -423,6 +424,8 @@ namespace CoreWidgets
                     break;
             }
 
+            p.Dispose();
+            s.Dispose();
             g.Dispose();
         }
 

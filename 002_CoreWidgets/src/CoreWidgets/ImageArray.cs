@@ -156,7 +156,9 @@ namespace CoreWidgets
                         // frame count still matches the source.
                         Bitmap b = new Bitmap(Image.Width, Image.Height);
                         Graphics g = Graphics.FromImage(b);
-                        g.DrawString("Error Decoding frame", new Font("Arial", 10), new SolidBrush(LcdStudio.Base.CoreSettings.ColorOn), 0, 0);
+                        using (Font font = new Font("Arial", 10))
+                        using (SolidBrush brush = new SolidBrush(LcdStudio.Base.CoreSettings.ColorOn))
+                            g.DrawString("Error Decoding frame", font, brush, 0, 0);
                         g.Dispose();
                         _InternalImages[frame] = new BitImage(b);
                         b.Dispose();

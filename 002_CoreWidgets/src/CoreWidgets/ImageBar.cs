@@ -74,12 +74,12 @@ namespace CoreWidgets
             set
             {
                 // The path is stored even if the file is missing; the existing bar is then kept
-                // rather than replaced.
-                _BarTemplate = value;
+                // rather than replaced. A file that fails to load leaves both as they were.
                 if (File.Exists(value))
                 {
                     bar = new BitmapBar(value);
                 }
+                _BarTemplate = value;
                 
                 
 
@@ -102,10 +102,10 @@ namespace CoreWidgets
             {
                 try
                 {
-                    this._BarTemplate = ofd.FileName;
                     // Returns true only when the template loads; a load error shows a message and
                     // falls through to false.
                     bar = new BitmapBar(ofd.FileName);
+                    this._BarTemplate = ofd.FileName;
                     return true;
                 }
                 catch (Exception ex)
@@ -130,6 +130,7 @@ namespace CoreWidgets
             bar.Max = Max;
             bar.Value = _realvalue;
             bar.Draw(g, _Canvas.Width);
+            g.Dispose();
         }
 
            

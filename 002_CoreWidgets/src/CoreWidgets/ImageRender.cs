@@ -60,7 +60,8 @@ namespace CoreWidgets
         }
 
         /// <summary>
-        /// Also unsubscribes the colour-change handler registered in the constructor.
+        /// Also stops the file watcher and unsubscribes the colour-change handler registered in
+        /// the constructor.
         /// </summary>
         public override void Dispose()
         {
@@ -72,6 +73,10 @@ namespace CoreWidgets
             if (Image != null)
             {
                 Image.Dispose();
+            }
+            if (fsw != null)
+            {
+                fsw.Dispose();
             }
              IEventService eventService = ((IEventService)ServiceManager.GetService(typeof(IEventService)));
          eventService.UnsubscribeEvent(typeof  (CorePlugins.Gui.ColorsChanged),new EventCallback(ColorsChangedHandler));
@@ -387,6 +392,8 @@ namespace CoreWidgets
             {
                 PrevSize = rect.Size;
                 ProcessImage();
+                if (_InternalImage != null)
+                    _InternalImage.Dispose();
                 _InternalImage = new Bitmap(rect.Size.Width, rect.Height, PixelFormat.Format32bppPArgb);
                 
             }
@@ -423,8 +430,9 @@ namespace CoreWidgets
 
             }
 
-             // Wraps the frame index back into range after a resize or rebuild.
-             if (_ImageArray.FrameCount <= CurFrame)
+             // Wraps the frame index back into range after a resize or rebuild, or after the
+             // speed mode has run it on by more than one round.
+             while (_ImageArray.FrameCount <= CurFrame)
                 {
                     CurFrame -= _ImageArray.FrameCount;
                 }
@@ -517,7 +525,7 @@ namespace CoreWidgets
                 {
                     Pen offpen = new Pen(LcdStudio.Base.CoreSettings.ColorOn);
                     g.DrawRectangle(offpen, new Rectangle(0, 0, rect.Width - 1, rect.Height - 1));
-                    
+                    offpen.Dispose();
                     return;
                 }
 
@@ -537,6 +545,7 @@ namespace CoreWidgets
 
                     Pen offpen = new Pen(LcdStudio.Base.CoreSettings.ColorOn);
                     g.DrawRectangle(offpen, new Rectangle(0, 0, rect.Width - 1, rect.Height - 1));
+                    offpen.Dispose();
                 }
 
             }
@@ -556,8 +565,8 @@ namespace CoreWidgets
         #endregion
 
         /// <summary>
-        /// Reloads and rebuilds when the watched file changes. Errors are ignored, since the file
-        /// may still be being written.
+        /// Reloads and rebuilds when the watched file changes, in any run mode. Errors are ignored,
+        /// since the file may still be being written.
         /// </summary>
         private void fsw_Changed(object sender, FileSystemEventArgs e)
         {
@@ -568,10 +577,12 @@ namespace CoreWidgets
             {
 
                 
-                Image =  LoadImage(_FileName);
-                lock ((Image))
+                // The designer renders under the canvas lock, so the swap waits for a render in
+                // progress; forced, so frames are rebuilt outside design mode too.
+                lock (_Canvas)
                 {
-                    ProcessImage();
+                    Image =  LoadImage(_FileName);
+                    ProcessImage(true);
                 }
 
             }

@@ -106,6 +106,7 @@ namespace CoreWidgets
           Rectangle innerrectangle = new Rectangle(ix,iy,iwidth,iheight);
           path.AddPie(innerrectangle,0,360);
           g.SetClip(path,CombineMode.Exclude);
+          path.Dispose();
         }
 
         if(_AutoAngle)
@@ -115,9 +116,9 @@ namespace CoreWidgets
 
 
         if(!_solid)
-            g.DrawPie(new Pen(CoreSettings.ColorOn),0,0,Width-1,Height-1,_Angle,pieSize);
+            using (Pen pen = new Pen(CoreSettings.ColorOn)) g.DrawPie(pen,0,0,Width-1,Height-1,_Angle,pieSize);
         else 
-            g.FillPie(new SolidBrush(CoreSettings.ColorOn),0,0,Width-1,Height-1,_Angle,pieSize);
+            using (SolidBrush brush = new SolidBrush(CoreSettings.ColorOn)) g.FillPie(brush,0,0,Width-1,Height-1,_Angle,pieSize);
       }
       catch {} //empty handler.. 
       finally

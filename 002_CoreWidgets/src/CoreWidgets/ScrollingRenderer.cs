@@ -209,29 +209,29 @@ namespace CoreWidgets
     public override void Render()
     {
       Bitmap canvas = _Canvas;
+      Graphics g = Graphics.FromImage(_Canvas);
+      Pen invpen = new Pen(CoreSettings.ColorOn);
+      SolidBrush _invbrush = new SolidBrush(CoreSettings.ColorOn);
+      StringFormat drawFormat = new StringFormat();
       Monitor.Enter(canvas);
       try
       {
-        Graphics g = Graphics.FromImage(_Canvas);
-        Pen invpen = new Pen(CoreSettings.ColorOn);
-        Brush _invbrush = new SolidBrush(CoreSettings.ColorOn);
         
         if (_Invert)
         {
-          _invbrush = new SolidBrush(CoreSettings.ColorOff);
-          invpen = new Pen(CoreSettings.ColorOff);
+          _invbrush.Color = CoreSettings.ColorOff;
+          invpen.Color = CoreSettings.ColorOff;
           //draw the background for the inverted pixel.
           g.Clear(CoreSettings.ColorOn);
           g.CompositingMode = System.Drawing.Drawing2D.CompositingMode.SourceCopy;//allow us to invert..
         }
         else
         {
-            _invbrush = new SolidBrush(CoreSettings.ColorOn);
+            _invbrush.Color = CoreSettings.ColorOn;
           g.Clear(CoreSettings.ColorOff);
         }
 
         Rectangle r = new Rectangle(0,0,rect.Width -1,rect.Height -1);
-        StringFormat drawFormat = new StringFormat();
         g.TextRenderingHint = System.Drawing.Text.TextRenderingHint.SingleBitPerPixelGridFit;
 
         TimeSpan Elapsed = DateTime.Now.Subtract(_Start);
@@ -273,10 +273,13 @@ namespace CoreWidgets
           r = new Rectangle(_x,_y,base.Width - _x,base.Height - _y);
           g.DrawString(output,_font,_invbrush, r, drawFormat);
         }
-        g.Dispose();
       }
       finally
       {
+        g.Dispose();
+        invpen.Dispose();
+        _invbrush.Dispose();
+        drawFormat.Dispose();
         Monitor.Exit(canvas);
       }
 

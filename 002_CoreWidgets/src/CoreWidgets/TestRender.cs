@@ -19,6 +19,7 @@ namespace CoreWidgets
       g.DrawRectangle(invpen,r);
       g.DrawLine(invpen,r.X,r.Y,r.Right,r.Bottom);
       g.DrawLine(invpen,r.X,r.Bottom,r.Right,r.Top);
+      invpen.Dispose();
       g.Dispose();
     }
   }

@@ -236,6 +236,7 @@ namespace CoreWidgets
 			string sh = this.BaseString;
 			Graphics g = Graphics.FromImage(_Canvas);
 			Size size  = g.MeasureString(sh, this._font).ToSize();
+			g.Dispose();
 			if (size == Size.Empty)
 				size = new Size(64,12);
 			IDisplayManager manager = (IDisplayManager)ServiceManager.GetService(typeof(IDisplayManager));
@@ -243,6 +244,7 @@ namespace CoreWidgets
 			if (rect.Top + size.Height > display.Height)
 			{
 				int _height= display.Height - rect.Top;
+				size.Height = _height;
 				_autoSize = false;
                 rect = new Rectangle(rect.Left, rect.Top, size.Width + 5, _height);
 				this._VAlignment = VerticalAlignment.Bottom;
@@ -390,25 +392,25 @@ namespace CoreWidgets
         private void Render_static()
         {
             Graphics gfx = null;
+            Pen p = new Pen(CoreSettings.ColorOn);
+            SolidBrush b = new SolidBrush(CoreSettings.ColorOn);
+            StringFormat sf = new StringFormat();
             try
             {
                 gfx = Graphics.FromImage(_Canvas);
                 Rectangle r = new Rectangle(0, 0, rect.Width - 1, rect.Height - 1);
-                Pen p = new Pen(CoreSettings.ColorOn);
-                Brush b = new SolidBrush(CoreSettings.ColorOn);
                 if (_Invert)
                 {
-                    b = new SolidBrush(CoreSettings.ColorOff);
-                    p = new Pen(CoreSettings.ColorOff);
+                    b.Color = CoreSettings.ColorOff;
+                    p.Color = CoreSettings.ColorOff;
                     gfx.Clear(CoreSettings.ColorOn);
                     gfx.CompositingMode = CompositingMode.SourceCopy;
                 }
                 else
                 {
-                    b = new SolidBrush(CoreSettings.ColorOn);
+                    b.Color = CoreSettings.ColorOn;
                     gfx.Clear(CoreSettings.ColorOff);
                 }
-                StringFormat sf = new StringFormat();
                 sf.Alignment = H2s(_HAlignment);
                 
                 
@@ -444,8 +446,12 @@ namespace CoreWidgets
                 }
                 if (this._autoSize)
                 {
+                    // A new size replaces the canvas gfx draws on (and, in design mode, renders
+                    // the new one), so the text is drawn only while the canvas is the same.
+                    Bitmap canvas = _Canvas;
                     this.DoAutoSize(gfx, str);
-                    gfx.DrawString(str, _font, b, r, sf);
+                    if (canvas == _Canvas)
+                        gfx.DrawString(str, _font, b, r, sf);
                 }
                 else
                 {
@@ -481,6 +487,9 @@ namespace CoreWidgets
             {
                 if (gfx != null)
                     gfx.Dispose();
+                p.Dispose();
+                b.Dispose();
+                sf.Dispose();
             }
         }
 
@@ -550,44 +559,54 @@ namespace CoreWidgets
 
             Rectangle r = new Rectangle(0, 0, rect.Width - 1, rect.Height - 1);
             Pen p = new Pen(CoreSettings.ColorOn);
-            Brush b = new SolidBrush(CoreSettings.ColorOn);
-            if (_Invert)
+            SolidBrush b = new SolidBrush(CoreSettings.ColorOn);
+            StringFormat sf = new StringFormat();
+            try
             {
-                b = new SolidBrush(CoreSettings.ColorOff);
-                p = new Pen(CoreSettings.ColorOff);
-                gfx.Clear(CoreSettings.ColorOn);
-                gfx.CompositingMode = CompositingMode.SourceCopy;
-            }
-            else
-            {
-                b = new SolidBrush(CoreSettings.ColorOn);
-                gfx.Clear(CoreSettings.ColorOff);
-            }
+                if (_Invert)
+                {
+                    b.Color = CoreSettings.ColorOff;
+                    p.Color = CoreSettings.ColorOff;
+                    gfx.Clear(CoreSettings.ColorOn);
+                    gfx.CompositingMode = CompositingMode.SourceCopy;
+                }
+                else
+                {
+                    b.Color = CoreSettings.ColorOn;
+                    gfx.Clear(CoreSettings.ColorOff);
+                }
 
  
-            gfx.SmoothingMode = SmoothingMode.None;
-            gfx.TextRenderingHint = TextRenderingHint.SingleBitPerPixelGridFit;
-            string str = BaseString + " \n ";
-            str = str.Replace("\n", _Spacer);
+                gfx.SmoothingMode = SmoothingMode.None;
+                gfx.TextRenderingHint = TextRenderingHint.SingleBitPerPixelGridFit;
+                string str = BaseString + " \n ";
+                str = str.Replace("\n", _Spacer);
        
-            if (str == "")
-                return;
-            string sh = str;
+                if (str == "")
+                    return;
+                string sh = str;
 
-            StringFormat sf = new StringFormat();
-            sf.LineAlignment = v2s(_VAlignment);
-            Size size = gfx.MeasureString(sh, this._font).ToSize();
+                sf.LineAlignment = v2s(_VAlignment);
+                Size size = gfx.MeasureString(sh, this._font).ToSize();
 
-            if (size.Width == 0)
-                return;
-            int x = (int)((TimeSpan)(DateTime.Now.Subtract(_ScrollStart))).TotalMilliseconds / (int)_ScrollSpeed;
-            int offset = -((x * _ScrollDistance) % size.Width);// position
+                if (size.Width == 0)
+                    return;
+                int x = (int)((TimeSpan)(DateTime.Now.Subtract(_ScrollStart))).TotalMilliseconds / (int)Math.Max(_ScrollSpeed, 1);
+                int offset = -((x * _ScrollDistance) % size.Width);// position
 
-            while (offset < this.Width)
+                while (offset < this.Width)
+                {
+                    RectangleF r2 = new RectangleF(offset, 0, this.Width * 20, this.Height);
+                    gfx.DrawString(sh, this._font, b, r2, sf);
+                    offset += size.Width;
+                }
+            }
+            finally
             {
-                RectangleF r2 = new RectangleF(offset, 0, this.Width * 20, this.Height);
-                gfx.DrawString(sh, this._font, b, r2, sf);
-                offset += size.Width;
+                gfx.Dispose();
+                p.Dispose();
+                b.Dispose();
+                sf.Dispose();
             }
         }
 
@@ -642,44 +661,54 @@ namespace CoreWidgets
             
             Rectangle r = new Rectangle(0, 0, rect.Width - 1, rect.Height - 1);
             Pen p = new Pen(CoreSettings.ColorOn);
-            Brush b = new SolidBrush(CoreSettings.ColorOn);
-
-            if (_Invert)
-            {
-                b = new SolidBrush(CoreSettings.ColorOff);
-                p = new Pen(CoreSettings.ColorOff);
-                gfx.Clear(CoreSettings.ColorOn);
-                gfx.CompositingMode = CompositingMode.SourceCopy;
-            }
-            else
-            {
-                b = new SolidBrush(CoreSettings.ColorOn);
-                gfx.Clear(CoreSettings.ColorOff);
-            }
-
-
-            gfx.SmoothingMode = SmoothingMode.None;
-            gfx.TextRenderingHint = TextRenderingHint.SingleBitPerPixelGridFit;
+            SolidBrush b = new SolidBrush(CoreSettings.ColorOn);
             StringFormat sf = new StringFormat();
-            sf.Alignment = H2s(_HAlignment);
-            SizeF size = gfx.MeasureString("XXX", this._font);
-            Size size2 = size.ToSize();
-
-            string str = BaseString;
-            if (str == "")
-                return;
-            if (str.IndexOf("\n") == -1)
-                str += "\n";
-            string sh = str;
-            Size size3 = gfx.MeasureString(sh, this._font, this.Width).ToSize();
-
-            Int32 y = -((int)((TimeSpan)(DateTime.Now.Subtract(_ScrollStart))).TotalMilliseconds / (int)_ScrollSpeed) % size3.Height; // position
-            
-            while (y < this.Height)
+            try
             {
-                Rectangle o = new Rectangle(0, y, this.Width, this.Height+100000);
-                gfx.DrawString(sh, this._font, b, o, sf);
-                y += size3.Height;
+
+                if (_Invert)
+                {
+                    b.Color = CoreSettings.ColorOff;
+                    p.Color = CoreSettings.ColorOff;
+                    gfx.Clear(CoreSettings.ColorOn);
+                    gfx.CompositingMode = CompositingMode.SourceCopy;
+                }
+                else
+                {
+                    b.Color = CoreSettings.ColorOn;
+                    gfx.Clear(CoreSettings.ColorOff);
+                }
+
+
+                gfx.SmoothingMode = SmoothingMode.None;
+                gfx.TextRenderingHint = TextRenderingHint.SingleBitPerPixelGridFit;
+                sf.Alignment = H2s(_HAlignment);
+                SizeF size = gfx.MeasureString("XXX", this._font);
+                Size size2 = size.ToSize();
+
+                string str = BaseString;
+                if (str == "")
+                    return;
+                if (str.IndexOf("\n") == -1)
+                    str += "\n";
+                string sh = str;
+                Size size3 = gfx.MeasureString(sh, this._font, this.Width).ToSize();
+
+                Int32 y = -((int)((TimeSpan)(DateTime.Now.Subtract(_ScrollStart))).TotalMilliseconds / (int)Math.Max(_ScrollSpeed, 1)) % size3.Height; // position
+            
+                while (y < this.Height)
+                {
+                    Rectangle o = new Rectangle(0, y, this.Width, this.Height+100000);
+                    gfx.DrawString(sh, this._font, b, o, sf);
+                    y += size3.Height;
+                }
+            }
+            finally
+            {
+                gfx.Dispose();
+                p.Dispose();
+                b.Dispose();
+                sf.Dispose();
             }
         }
 
@@ -744,69 +773,78 @@ namespace CoreWidgets
 
 			Rectangle r=new Rectangle(0,0,rect.Width-1,rect.Height-1);
 			Pen p=new Pen(CoreSettings.ColorOn);
-            Brush b = new SolidBrush(CoreSettings.ColorOn);
-            if (_Invert)
+            SolidBrush b = new SolidBrush(CoreSettings.ColorOn);
+            try
             {
-                b = new SolidBrush(CoreSettings.ColorOff);
-                p = new Pen(CoreSettings.ColorOff);
-                gfx.Clear(CoreSettings.ColorOn);
-                gfx.CompositingMode = CompositingMode.SourceCopy;
-            }
-            else
-            {
-                b = new SolidBrush(CoreSettings.ColorOn);
-                gfx.Clear(CoreSettings.ColorOff);
-            }
-            gfx.SmoothingMode = SmoothingMode.None;
-            gfx.TextRenderingHint = TextRenderingHint.SingleBitPerPixelGridFit;
-			string str = BaseString;
+                if (_Invert)
+                {
+                    b.Color = CoreSettings.ColorOff;
+                    p.Color = CoreSettings.ColorOff;
+                    gfx.Clear(CoreSettings.ColorOn);
+                    gfx.CompositingMode = CompositingMode.SourceCopy;
+                }
+                else
+                {
+                    b.Color = CoreSettings.ColorOn;
+                    gfx.Clear(CoreSettings.ColorOff);
+                }
+                gfx.SmoothingMode = SmoothingMode.None;
+                gfx.TextRenderingHint = TextRenderingHint.SingleBitPerPixelGridFit;
+				string str = BaseString;
 		
-			//Turn line breaks into spacers
-            str = str.Replace("\n", _Spacer);
-			if (str == "")
-				return;
+				//Turn line breaks into spacers
+                str = str.Replace("\n", _Spacer);
+				if (str == "")
+					return;
 
-            // calculate current position of text based on time elapsed since scroll start
-            // divide by speed to get number of pixels to scroll
-			string sh = str;
-			Size size = gfx.MeasureString(sh, this._font).ToSize();
-            if (size.Width == 0)
-                return;
-            if (size.Width <= this.Width || _ScrollSpeed == 0)
-            {
-                this.Render_static();
-                return;
-            }
+                // calculate current position of text based on time elapsed since scroll start
+                // divide by speed to get number of pixels to scroll
+				string sh = str;
+				Size size = gfx.MeasureString(sh, this._font).ToSize();
+                if (size.Width == 0)
+                    return;
+                if (size.Width <= this.Width || _ScrollSpeed == 0)
+                {
+                    this.Render_static();
+                    return;
+                }
 
-            int chars = size.Width - this.Width;
-            int holdinterval = (int)(this._Hold/_ScrollSpeed);
-            int cycle = (holdinterval * 2) + (chars * 2);
-            int timeloc =
-                (int)(
-                (TimeSpan)(
-                    DateTime.Now.Subtract(_ScrollStart)
-                    )
-                ).TotalMilliseconds / (int)_ScrollSpeed % cycle;
+                int chars = size.Width - this.Width;
+                int holdinterval = (int)(this._Hold/_ScrollSpeed);
+                int cycle = (holdinterval * 2) + (chars * 2);
+                int timeloc =
+                    (int)(
+                    (TimeSpan)(
+                        DateTime.Now.Subtract(_ScrollStart)
+                        )
+                    ).TotalMilliseconds / (int)_ScrollSpeed % cycle;
 
-            if (timeloc < holdinterval) // stay zeroed
-            {
-                gfx.DrawString(sh, this._font, b, 0, 0);
-                return;
-            }
-            if (timeloc < chars + holdinterval)
-            { // scrolling towards the end
-                timeloc = -(timeloc - holdinterval);
+                if (timeloc < holdinterval) // stay zeroed
+                {
+                    gfx.DrawString(sh, this._font, b, 0, 0);
+                    return;
+                }
+                if (timeloc < chars + holdinterval)
+                { // scrolling towards the end
+                    timeloc = -(timeloc - holdinterval);
+                    gfx.DrawString(sh, this._font, b, timeloc, 0);
+                    return;
+                }
+                if (timeloc < chars + holdinterval + holdinterval)
+                {  // at end
+                    timeloc = -chars;
+                    gfx.DrawString(sh, this._font, b, timeloc, 0);
+                    return;
+                }
+                timeloc = -chars + ((timeloc - holdinterval - holdinterval) - chars);
                 gfx.DrawString(sh, this._font, b, timeloc, 0);
-                return;
             }
-            if (timeloc < chars + holdinterval + holdinterval)
-            {  // at end
-                timeloc = -chars;
-                gfx.DrawString(sh, this._font, b, timeloc, 0);
-                return;
+            finally
+            {
+                gfx.Dispose();
+                p.Dispose();
+                b.Dispose();
             }
-            timeloc = -chars + ((timeloc - holdinterval - holdinterval) - chars);
-            gfx.DrawString(sh, this._font, b, timeloc, 0);
 		}
 
 		public override void Render()
@@ -827,6 +865,7 @@ namespace CoreWidgets
 				gfx = Graphics.FromImage(_Canvas);
                 if (_IndexItem == null)
                     this.DoAutoSize(gfx, BaseString);
+                gfx.Dispose();
 			}
 			if (render)
 			{
@@ -861,6 +900,7 @@ namespace CoreWidgets
                     gfx.Clear(CoreSettings.ColorOn);
                 else
                     gfx.Clear(CoreSettings.ColorOff);
+                gfx.Dispose();
             }
 		}
 

@@ -209,8 +209,11 @@ namespace CoreWidgets
             if (wf == null)
             {
                 // Two diagonals mark that no model could be loaded.
-                g.DrawLine(new Pen(CoreSettings.ColorOn), 0, 0, Width, Height);
-                g.DrawLine(new Pen(CoreSettings.ColorOn), Width, 0, 0, Height);
+                Pen cross = new Pen(CoreSettings.ColorOn);
+                g.DrawLine(cross, 0, 0, Width, Height);
+                g.DrawLine(cross, Width, 0, 0, Height);
+                cross.Dispose();
+                g.Dispose();
                 return;
             }
 
@@ -264,18 +267,16 @@ namespace CoreWidgets
                 }
                 try
                 {
-                    // Dividing by 4 averages a quad's vertices; other vertex counts give brighter
-                    // or darker shades and may leave the 0..255 range, which the empty catch
-                    // swallows along with the face.
-                    int c = sum / 4;
+                    // The shade averages the face's vertices and is kept within 0..255.
+                    int c = Math.Max(0, Math.Min(255, sum / face.Length));
                     switch (_RenderMode)
                     {
                         case RenderMode.Solid: //solid render
-                            g2.FillPolygon(new SolidBrush(Color.FromArgb(c, c, c)), pnts);
+                            using (SolidBrush shade = new SolidBrush(Color.FromArgb(c, c, c))) g2.FillPolygon(shade, pnts);
                             break;
 
                         case RenderMode.WireFrame: //wireframe render
-                            g2.DrawPolygon(new Pen(CoreSettings.ColorOn), pnts);
+                            using (Pen edge = new Pen(CoreSettings.ColorOn)) g2.DrawPolygon(edge, pnts);
                             break;
                     }
                 }
@@ -316,6 +317,8 @@ namespace CoreWidgets
 
             g2.Dispose();
             g.Dispose();
+            bmp_in.Dispose();
+            bmp_out.Dispose();
         }
 
 		#endregion

@@ -56,6 +56,9 @@ namespace CoreWidgets
 				}
 				catch
 				{
+					// The load threw before clearing the pending flag; this dispatch was the
+					// pending one, so the flag is cleared and the next one is scheduled.
+					_queued = false;
 				}
 				finally
 				{

@@ -160,14 +160,15 @@ namespace WindowsApplication13
 		public static WaveFrontObj Load(string filename) 
 		{
 			WaveFrontObj output = new WaveFrontObj();
-			StreamReader s = File.OpenText(filename);
+			using (StreamReader s = File.OpenText(filename))
 			// read in the object data into the arrays
 			while(true) 
 			{
 				string l = s.ReadLine();
 				if (l==null) break;
 
-				string[] tokens = l.Split(" ".ToCharArray());
+				// Tokens are split on any run of spaces or tabs, ignoring those at either end.
+				string[] tokens = System.Text.RegularExpressions.Regex.Split(l.Trim(), @"\s+");
 				switch(tokens[0]) 
 				{
 					case "v":

@@ -103,12 +103,15 @@ namespace WindowsFormsApplication6
             // degenerate; otherwise the old slices, or null, remain.
             if (_Left != _right && _ClearStart != _FilledEnd && _BaseImage != null)
             {
+                // The slices cut before are released first.
+                if (_LeftImage != null) _LeftImage.Dispose();
                 _LeftImage = new Bitmap(_Left, _BaseImage.Height);
                 Graphics g = Graphics.FromImage(_LeftImage);
 
                 g.DrawImageUnscaled(_BaseImage, 0, 0);
                 g.Dispose();
 
+                if (_RightImage != null) _RightImage.Dispose();
                 _RightImage = new Bitmap(_BaseImage.Width - _right, _BaseImage.Height);
                 g = Graphics.FromImage(_RightImage);
 
@@ -117,12 +120,14 @@ namespace WindowsFormsApplication6
                 g.DrawImageUnscaled(_BaseImage, -_right, 0);
                 g.Dispose();
 
+                if (_MiddleClear != null) _MiddleClear.Dispose();
                 _MiddleClear = new Bitmap(_ClearEnd - _ClearStart, _BaseImage.Height);
                 g = Graphics.FromImage(_MiddleClear);
 
                 g.DrawImageUnscaled(_BaseImage, -(_ClearStart), 0);
                 g.Dispose();
 
+                if (_MiddleFill != null) _MiddleFill.Dispose();
                 _MiddleFill = new Bitmap(_FilledEnd - _FilledStart, _BaseImage.Height);
                 g = Graphics.FromImage(_MiddleFill);
 

@@ -34,6 +34,7 @@ namespace CorePlugins.Gui
 				edSvc.ShowDialog(ctrl);
 
 				object newvalue = ctrl.GetType().GetField("value").GetValue(ctrl);
+				ctrl.Dispose();
 
 				return newvalue;
 			}

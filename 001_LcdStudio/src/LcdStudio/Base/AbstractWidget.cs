@@ -157,8 +157,12 @@ namespace LcdStudio.Base
 					// event is posted.
 					if (_Rect!=value)
 					{
+						Bitmap old = _Canvas;
+						_Canvas = new Bitmap(value.Width,value.Height, System.Drawing.Imaging.PixelFormat.Format32bppArgb);
 						_Rect = value; 
-						_Canvas = new Bitmap(_Rect.Width,_Rect.Height, System.Drawing.Imaging.PixelFormat.Format32bppArgb);
+						if (old != null)
+							old.Dispose();
+						SetDirty();
 						if (_RunMode==RunMode.Design) 
 						{
 							lock (_Canvas)
@@ -166,7 +170,6 @@ namespace LcdStudio.Base
 								Render();
 							}
 						}
-						SetDirty();
 					}
 				}
 				catch (Exception e) 

@@ -53,10 +53,13 @@ namespace LcdStudio.CoreInterfaces
 		{
 			// Once Unload clears bRunning the chain ends here, because this early return skips the
 			// finally block that would queue the next call.
-			if (!bRunning)
-				return;
+			lock (Running)
+			{
+				if (!bRunning)
+					return;
 
-			Running.Reset();
+				Running.Reset();
+			}
 			try {
 				IDataService data = (IDataService)ServiceManager.GetService(typeof(IDataService));
 				UpdateData(data);
@@ -102,7 +105,8 @@ namespace LcdStudio.CoreInterfaces
 		}
 		public override void Unload(XmlNode configNode)
 		{
-			bRunning=false;
+			lock (Running)
+				bRunning=false;
 			// Waits at most 4000 ms for an update in progress; after that the group is released
 			// regardless.
 			Running.WaitOne(4000,true);

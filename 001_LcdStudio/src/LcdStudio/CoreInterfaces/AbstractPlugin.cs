@@ -53,12 +53,13 @@ namespace LcdStudio.CoreInterfaces
 			{
 				try 
 				{
-					// Only an XmlException falls back to a default instance, and
+					// A node that cannot be read as ConfigType (the serializer wraps the cause in an
+					// InvalidOperationException) falls back to a default instance, and
 					// InitializeSettings is not called on that path; other exceptions propagate to
 					// the caller.
 					_settings = Deserialize(configNode);
 				}
-				catch(System.Xml.XmlException) 
+				catch(Exception e) when (e is System.Xml.XmlException || e is InvalidOperationException) 
 				{
 					_settings = Activator.CreateInstance(ConfigType);
 				}

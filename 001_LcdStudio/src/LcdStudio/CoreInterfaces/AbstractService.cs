@@ -130,15 +130,14 @@ public sealed class ServiceManager
 		{			
 			ILcdService s = (ILcdService)ServiceTable[ServiceTable.Count-1];			
 			Console.WriteLine("Unloading "+s.Description);
-			// An exception from Unload is swallowed and the service stays in the table, so the
-			// same service is picked up again on the next pass.
+			// An exception from Unload is swallowed; the service is removed either way.
 			try 
 			{
 				s.Unload();
-				ServiceTable.Remove(s);	
 			}
 			catch	
 			{}
+			ServiceTable.Remove(s);	
 		}
 		if ( reloadCore) 
 			LoadCoreServices();
@@ -157,8 +156,7 @@ public sealed class ServiceManager
 	/// <param name="service"></param>
 	public static void RemoveService(ILcdService service)
 	{
-		// Contains compares instances, not types, so a second instance of the same service type
-		// still passes this check.
+		// Contains compares instances, so only the registered instance itself is removed.
 		if(ServiceTable.Contains(service))						
 		{
 			lock(ServiceTable)
@@ -178,7 +176,7 @@ public sealed class ServiceManager
 	{	
 		// only allow one instance an instance of a certain type to be registered
 		// this way we rid ourself of ambibuous service resolving on runtime
-		if(ServiceTable.Contains(service))
+		if(GetService(service.GetType()) != null)
 		{
 			throw new LcdServiceException("This type is already registered with the service manager, you can only enlist types once");
 		}			
@@ -202,7 +200,7 @@ public sealed class ServiceManager
 			foreach(object service in ServiceTable)
 			{
 				// if this is the type return service
-				if(service	== (object)serviceType) 
+				if(service.GetType() == serviceType) 
 					return service;
 
 				// if the service implements the interface we are looking for	

@@ -50,8 +50,9 @@ namespace LcdStudio.CoreInterfaces
 		/// </summary>
 		public void TriggerDataChanged()
 		{
-			if (onDataChanged!=null)
-				onDataChanged(this);
+			DataChanged handlers = onDataChanged;
+			if (handlers!=null)
+				handlers(this);
 		}
 
 		/// <summary>

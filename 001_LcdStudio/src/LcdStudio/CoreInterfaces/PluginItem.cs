@@ -26,12 +26,15 @@ namespace LcdStudio.CoreInterfaces
 			Graphics g = Graphics.FromImage(b);
 			// Pads the ID with spaces until it measures at least 90 pixels in 8 pt Microsoft Sans
 			// Serif, so descriptions line up in the dialog. Each test adds one space.
-			while (g.MeasureString(ID+padding+"x",new Font("Microsoft Sans Serif",8)).Width < 90)
+			Font font = new Font("Microsoft Sans Serif",8);
+			while (g.MeasureString(ID+padding+"x",font).Width < 90)
 			{
 				padding += " ";
 			}
 
+			font.Dispose();
 			g.Dispose();
+			b.Dispose();
 			return ID + padding + "\t" + Description;
 		}
 	}

@@ -158,7 +158,7 @@ public class StringManager
 					else 
 						p1 = null;
 
-					if (p1 != null)
+					if (p1 != null && f.GetValue(o) != null)
 					{
 						string key = obj_type.FullName + "." + f.ToString() + m[i].Name;
 						if (_Dictionary.ContainsKey(key))
