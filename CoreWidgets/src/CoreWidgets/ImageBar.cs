@@ -3,7 +3,6 @@ using System.ComponentModel;
 using System.Drawing;
 using System.Drawing.Design;
 using System.Windows.Forms;
-using WindowsFormsApplication6;
 using System.IO;
 
 namespace CoreWidgets

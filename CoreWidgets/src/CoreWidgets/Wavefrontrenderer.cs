@@ -18,7 +18,7 @@ namespace CoreWidgets
 	public class WaveFrontRenderer : AbstractNumericWidget
 	{
 		#region Var's
-		WindowsApplication13.WaveFrontObj wf;
+		WaveFrontObj wf;
 
 		Vector _Scale = new Vector(10, 10, 10);
 		/// <summary>
@@ -194,7 +194,7 @@ namespace CoreWidgets
                 {
                     // A missing or unreadable file leaves wf null, and Render then draws a cross
                     // instead of the model.
-                    wf = WindowsApplication13.WaveFrontObj.Load(_FileName);
+                    wf = WaveFrontObj.Load(_FileName);
                     wf.Scale(_Scale.X, _Scale.Y, _Scale.Z);
                 }
                 catch

@@ -1,7 +1,7 @@
 using System;
 using System.Drawing;
 
-namespace WindowsFormsApplication6
+namespace CoreWidgets
 {
     /// <summary>
     /// Bar drawn from a sliced image: a fixed left cap, repeated fill or clear middle tiles, and a
@@ -54,9 +54,9 @@ namespace WindowsFormsApplication6
 
         public string XmlImage
         {
-            get { return CoreWidgets.Base64Encoder.Encode(_BaseImage); }
+            get { return Base64Encoder.Encode(_BaseImage); }
             set { 
-                _BaseImage = (Bitmap)CoreWidgets.Base64Encoder.Decode(value);
+                _BaseImage = (Bitmap)Base64Encoder.Decode(value);
                 CutBaseImage();
             }
         }
@@ -148,7 +148,7 @@ namespace WindowsFormsApplication6
 
             //load the default bitmap
             _BaseImage = new Bitmap(f.Directory.FullName + System.IO.Path.DirectorySeparatorChar + data[0]);
-            _BaseImage = (Bitmap)CoreWidgets.ImgTools.LevelBased(_BaseImage, 0.5, _BaseImage.Size, true);
+            _BaseImage = ImgTools.LevelBased(_BaseImage, 0.5, _BaseImage.Size, true);
             
             SettingsFromArray(data);
             CutBaseImage();            

@@ -3,7 +3,7 @@ using System.Collections;
 using System.Globalization;
 using Math3d;
 
-namespace WindowsApplication13
+namespace CoreWidgets
 {
 	/// <summary>
 	/// Summary description for WaveFrongObj.
