@@ -311,7 +311,7 @@ namespace CoreWidgets
 
                         if ((hour % 3 == 0) || ShowAllHours)
                         {
-                            string test_string = hour.ToString();
+                            string hourText = hour.ToString();
 
                             Font _actualfont;
                             // The scaled font size is Width/15 in integer division, and at least 1
@@ -321,7 +321,7 @@ namespace CoreWidgets
                             else
                                 _actualfont = _font;
 
-                            SizeF d = g.MeasureString(test_string, _actualfont);
+                            SizeF d = g.MeasureString(hourText, _actualfont);
 
                             // Labels are centred on a point slightly inside the ticks, at
                             // radius/1.8, with a one-pixel nudge right and up.
@@ -335,7 +335,7 @@ namespace CoreWidgets
                             // face is still drawn.
                             try
                             {
-                                g.DrawString(test_string, _actualfont, _brush,
+                                g.DrawString(hourText, _actualfont, _brush,
                                           _locationx,
                                           _locationy);
                             }

@@ -3,7 +3,6 @@ using System.Xml;
 using System.Drawing;
 using LcdStudio.CoreInterfaces;
 using System.Configuration;
-using ABD = System.AppDomain;
 using System.Reflection;
 
 namespace CoreWidgets
@@ -62,10 +61,9 @@ namespace CoreWidgets
             if (toolboxView != null)
             {
                 // Each icon is added in sequence and the returned IDs are used by AddItem. The
-                // flower icon's ID is discarded, and the historic plotter uses the bars icon
-                // through flowerId.
+                // flower icon's ID is discarded, and the historic plotter uses the bars icon.
                 toolboxView.AddIcon(flower);
-                int flowerId = toolboxView.AddIcon(bars);
+                int barsId = toolboxView.AddIcon(bars);
                 int clockId = toolboxView.AddIcon(clock);
                 int fontId = toolboxView.AddIcon(font);
                 int gaugeId = toolboxView.AddIcon(gauge);
@@ -77,14 +75,14 @@ namespace CoreWidgets
                 int barId = toolboxView.AddIcon(bar);
                 int pieId = toolboxView.AddIcon(pie);
                 
-                int webImage = toolboxView.AddIcon(WebImage);
+                int webImageId = toolboxView.AddIcon(WebImage);
 
                 toolboxView.AddItem("Main Widgets", "Image", pictureId, typeof(ImageRender));
-                toolboxView.AddItem("Main Widgets", "Web Image", webImage, typeof(WebImageRender));
+                toolboxView.AddItem("Main Widgets", "Web Image", webImageId, typeof(WebImageRender));
                 toolboxView.AddItem("Main Widgets", "Clock", clockId, typeof(ClockRenderer));
                 toolboxView.AddItem("Main Widgets", "Gauge", gaugeId, typeof(GaugeRenderer));
                 toolboxView.AddItem("Main Widgets", "TTF", fontId, typeof(TtfRenderer));
-                toolboxView.AddItem("Main Widgets", "Historic data plotter", flowerId, typeof(HistoricDataPlotter));
+                toolboxView.AddItem("Main Widgets", "Historic data plotter", barsId, typeof(HistoricDataPlotter));
                 toolboxView.AddItem("Main Widgets", "Bar", barId, typeof(BarRenderer));
                 // The bitmapped bar uses the same icon as the plain bar.
                 toolboxView.AddItem("Main Widgets", "Bitmapped Bar", barId, typeof(ImageBar));

@@ -165,14 +165,14 @@ namespace CoreWidgets
             CenterX = _rect.Width/2;
             CenterY = _rect.Height/2;
             pi = (float)System.Math.PI;
-            float hourArmLength = (float)(Height / 2.1F * _Type2NeedleLength);
+            float needleLength = (float)(Height / 2.1F * _Type2NeedleLength);
 
             CalcValues();
             // For example, Start 90 with Radius 180 and a value of 0.5 gives Theta = 0, which
             // points straight up.
             double _Theta = (_normalizedValue * (_Type2Radius * -1)) + _Type2Start;
             double angle = (_Theta) * pi / 180;
-            float hourArmThickness = (float)(Height / 100F) * _Thickness;
+            float needleThickness = (float)(Height / 100F) * _Thickness;
 
             if (_DrawTicks)
             {
@@ -203,7 +203,7 @@ namespace CoreWidgets
                 }
             }
 
-            DrawPolygon(CenterX, CenterY, hourArmThickness, hourArmLength,
+            DrawPolygon(CenterX, CenterY, needleThickness, needleLength,
               needle, (float)angle, g);
             p.Dispose();
         }

@@ -6,7 +6,7 @@ using Math3d;
 namespace CoreWidgets
 {
 	/// <summary>
-	/// Summary description for WaveFrongObj.
+	/// Summary description for WaveFrontObj.
 	/// </summary>
 	internal class WaveFrontObj
 	{

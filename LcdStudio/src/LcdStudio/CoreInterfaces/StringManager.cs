@@ -136,10 +136,10 @@ public class StringManager
 				}
 				else
 				{
-					string O_T = (string) p.GetValue(o,null);
-					if (O_T != "")
+					string text = (string) p.GetValue(o,null);
+					if (text != "")
 					{
-						_Dictionary[key] = O_T;
+						_Dictionary[key] = text;
 					}
 				}
 			}
@@ -174,10 +174,10 @@ public class StringManager
 						}
 						else
 						{
-							string O_T = (string) p1.GetValue(f.GetValue(o),null);
-							if (O_T != "")
+							string text = (string) p1.GetValue(f.GetValue(o),null);
+							if (text != "")
 							{
-								_Dictionary[key] = O_T;
+								_Dictionary[key] = text;
 							}
 						}
 					}
