@@ -139,8 +139,8 @@ namespace CoreWidgets
                 long delta= DateTime.Now.Ticks - NormalizedPeakTick;
                 // Ticks are 100 ns, so FallOff * 1000000 ticks is FallOff tenths of a second.
                 // Example: FallOff 1000 with range 0..2 gives decay 2 after 100 s.
-                double decay = (double)(delta * (_max - _min)) / (_FallOff * 1000000);
-                _normalizedValue = _peakValue - (double)decay;
+                double decay = delta * (_max - _min) / (_FallOff * 1000000);
+                _normalizedValue = _peakValue - decay;
 
                 if (_normalizedValue < 0)
                     _normalizedValue = 0;

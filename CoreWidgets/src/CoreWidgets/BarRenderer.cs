@@ -92,31 +92,31 @@ namespace CoreWidgets
             switch (_Style)
             {
                 case BarStyle.BottomToTop:
-                    length = Height * (double)_normalizedValue;
+                    length = Height * _normalizedValue;
                     // The fill is anchored at the bottom edge. Example: Height 40 and value 0.25
                     // start the fill at y = 30.
                     g.FillRectangle(b, 0, Height - (int)length, Width, Height);
                     break;
                 case BarStyle.TopToBottom:
-                    length = Height * (double)_normalizedValue;
+                    length = Height * _normalizedValue;
                     g.FillRectangle(b, 0, 0, Width, (int)length);
                     break;
                 case BarStyle.LeftToRight:
-                    length = (double)Width * (double)_normalizedValue;
+                    length = Width * _normalizedValue;
                     g.FillRectangle(b, 0, 0, (int)length, Height);
                     break;
                 case BarStyle.RightToLeft:
-                    length = Width * (double)_normalizedValue;
+                    length = Width * _normalizedValue;
                     g.FillRectangle(b, Width - (int)length, 0, Width, Height);
                     break;
                 case BarStyle.CenterLeftRight:
-                    length = Width * (double)_normalizedValue / 2;
+                    length = Width * _normalizedValue / 2;
                     // The fill is centered horizontally. Example: Width 100 and value 0.5 fill x
                     // 25..75.
                     g.FillRectangle(b, (int)(Width / 2 - length), 0, (int)(length * 2), Height);
                     break;
                 case BarStyle.CenterUpDown:
-                    length = Height * (double)_normalizedValue / 2;
+                    length = Height * _normalizedValue / 2;
                     g.FillRectangle(b, 0, (int)(Height / 2 - length), Width, (int)(length * 2));
                     break;
             }

@@ -75,10 +75,6 @@ namespace CoreWidgets
             c.blue = LcdStudio.Base.CoreSettings.ColorOn.B;
             c.alpha = LcdStudio.Base.CoreSettings.ColorOn.A;
 
-            byte o_red = LcdStudio.Base.CoreSettings.ColorOff.R;
-            byte o_green = LcdStudio.Base.CoreSettings.ColorOff.G;
-            byte o_blue = LcdStudio.Base.CoreSettings.ColorOff.B;
-            byte o_alpha = LcdStudio.Base.CoreSettings.ColorOff.A;
 
 
 

@@ -155,11 +155,11 @@ namespace CoreWidgets
         /// </summary>
         private void DrawPolygon(float fCenterX, float fCenterY, float fThickness, float fLength, Color color, float fRadians, Graphics g)
         {
-            double pi = 3.1415926535897931;
-            PointF side1 = new PointF((float)((double)fCenterX + (double)fThickness * 2.0 * Math.Sin((double)fRadians + pi / 2.0)), (float)((double)fCenterY - (double)fThickness * 2.0 * Math.Cos((double)fRadians + pi / 2.0)));
-            PointF side2 = new PointF((float)((double)fCenterX + (double)fThickness * 2.0 * Math.Sin((double)fRadians - pi / 2.0)), (float)((double)fCenterY - (double)fThickness * 2.0 * Math.Cos((double)fRadians - pi / 2.0)));
-            PointF tip = new PointF((float)((double)fCenterX + (double)fLength * Math.Sin((double)fRadians)), (float)((double)fCenterY - (double)fLength * Math.Cos((double)fRadians)));
-            PointF tail = new PointF((float)((double)fCenterX - (double)fThickness * 4.0 * Math.Sin((double)fRadians)), (float)((double)fCenterY + (double)fThickness * 4.0 * Math.Cos((double)fRadians)));
+            double pi = Math.PI;
+            PointF side1 = new PointF((float)(fCenterX + fThickness * 2.0 * Math.Sin(fRadians + pi / 2.0)), (float)(fCenterY - fThickness * 2.0 * Math.Cos(fRadians + pi / 2.0)));
+            PointF side2 = new PointF((float)(fCenterX + fThickness * 2.0 * Math.Sin(fRadians - pi / 2.0)), (float)(fCenterY - fThickness * 2.0 * Math.Cos(fRadians - pi / 2.0)));
+            PointF tip = new PointF((float)(fCenterX + fLength * Math.Sin(fRadians)), (float)(fCenterY - fLength * Math.Cos(fRadians)));
+            PointF tail = new PointF((float)(fCenterX - fThickness * 4.0 * Math.Sin(fRadians)), (float)(fCenterY + fThickness * 4.0 * Math.Cos(fRadians)));
             PointF[] ptsTriangle = new PointF[] { side1, tail, side2, tip };
             using (SolidBrush brush = new SolidBrush(color)) g.FillPolygon(brush, ptsTriangle);
         }

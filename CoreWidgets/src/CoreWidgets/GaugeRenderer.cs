@@ -141,10 +141,10 @@ namespace CoreWidgets
             Graphics g)
         {
             double pi = System.Math.PI;
-            PointF side1 = new PointF((float)((double)fCenterX + (double)fThickness * 2.0 * System.Math.Sin((double)fRadians + pi / 2.0)), (float)((double)fCenterY - (double)fThickness * 2.0 * System.Math.Cos((double)fRadians + pi / 2.0)));
-            PointF side2 = new PointF((float)((double)fCenterX + (double)fThickness * 2.0 * System.Math.Sin((double)fRadians - pi / 2.0)), (float)((double)fCenterY - (double)fThickness * 2.0 * System.Math.Cos((double)fRadians - pi / 2.0)));
-            PointF tip = new PointF((float)((double)fCenterX + (double)fLength * System.Math.Sin((double)fRadians)), (float)((double)fCenterY - (double)fLength * System.Math.Cos((double)fRadians)));
-            PointF tail = new PointF((float)((double)fCenterX - (double)fThickness * 4.0 * System.Math.Sin((double)fRadians)), (float)((double)fCenterY + (double)fThickness * 4.0 * System.Math.Cos((double)fRadians)));
+            PointF side1 = new PointF((float)(fCenterX + fThickness * 2.0 * System.Math.Sin(fRadians + pi / 2.0)), (float)(fCenterY - fThickness * 2.0 * System.Math.Cos(fRadians + pi / 2.0)));
+            PointF side2 = new PointF((float)(fCenterX + fThickness * 2.0 * System.Math.Sin(fRadians - pi / 2.0)), (float)(fCenterY - fThickness * 2.0 * System.Math.Cos(fRadians - pi / 2.0)));
+            PointF tip = new PointF((float)(fCenterX + fLength * System.Math.Sin(fRadians)), (float)(fCenterY - fLength * System.Math.Cos(fRadians)));
+            PointF tail = new PointF((float)(fCenterX - fThickness * 4.0 * System.Math.Sin(fRadians)), (float)(fCenterY + fThickness * 4.0 * System.Math.Cos(fRadians)));
             PointF[] ptsTriangle = new PointF[] { side1, tail, side2, tip };
             using (SolidBrush brush = new SolidBrush(color)) g.FillPolygon(brush, ptsTriangle);
         }
@@ -172,7 +172,7 @@ namespace CoreWidgets
             // points straight up.
             double _Theta = (_normalizedValue * (_Type2Radius * -1)) + _Type2Start;
             double angle = (_Theta) * pi / 180;
-            float needleThickness = (float)(Height / 100F) * _Thickness;
+            float needleThickness = Height / 100F * _Thickness;
 
             if (_DrawTicks)
             {

@@ -69,7 +69,7 @@ namespace CoreWidgets
         /// </summary>
         private void ProcessImage(Image Image, SizeMode SizeMode, Size size, DitherStyle Dither, bool Inverted)
         {
-            lock ((Image))
+            lock (Image)
             {
 
                 // Frame counts come from the source image; a still image gives a single frame.
@@ -112,14 +112,14 @@ namespace CoreWidgets
                             // Level-based conversion uses a fixed threshold of 0.5.
                             case DitherStyle.Level_Based:
                                 {
-                                    _InternalImages[frame] = new BitImage((Bitmap)ImgTools.LevelBased(ImgTools.GetFrame(Image, frame), 0.5,
+                                    _InternalImages[frame] = new BitImage(ImgTools.LevelBased(ImgTools.GetFrame(Image, frame), 0.5,
                                                               newSize, Inverted), ms);
                                     break;
                                 }
 
                             case DitherStyle.Bayer:
                                 {
-                                    _InternalImages[frame] = new BitImage((Bitmap)ImgTools.Bayer2x2(ImgTools.GetFrame(Image, frame), newSize,
+                                    _InternalImages[frame] = new BitImage(ImgTools.Bayer2x2(ImgTools.GetFrame(Image, frame), newSize,
                                                    Inverted), ms);
                                     break;
 
@@ -128,7 +128,7 @@ namespace CoreWidgets
 
                             case DitherStyle.Floyd:
                                 {
-                                    _InternalImages[frame] = new BitImage((Bitmap)ImgTools.Floyd(ImgTools.GetFrame(Image, frame), newSize,
+                                    _InternalImages[frame] = new BitImage(ImgTools.Floyd(ImgTools.GetFrame(Image, frame), newSize,
                                                  Inverted), ms);
                                     break;
                                 }
@@ -136,7 +136,7 @@ namespace CoreWidgets
 
                             case DitherStyle.Ordered4x4:
                                 {
-                                    _InternalImages[frame] = new BitImage((Bitmap)ImgTools.Ordered4x4(ImgTools.GetFrame(Image, frame), newSize,
+                                    _InternalImages[frame] = new BitImage(ImgTools.Ordered4x4(ImgTools.GetFrame(Image, frame), newSize,
                                                  Inverted), ms);
                                     break;
                                 }
@@ -144,7 +144,7 @@ namespace CoreWidgets
 
                             case DitherStyle.Ordered16x16:
                                 {
-                                    _InternalImages[frame] = new BitImage((Bitmap)ImgTools.Ordered16x16(ImgTools.GetFrame(Image, frame), newSize,
+                                    _InternalImages[frame] = new BitImage(ImgTools.Ordered16x16(ImgTools.GetFrame(Image, frame), newSize,
                                                    Inverted), ms);
                                     break;
                                 }

@@ -254,7 +254,7 @@ namespace CoreWidgets
 
             if (_RunMode == RunMode.Design || force)
             {
-                lock ((Image))
+                lock (Image)
                 {
                     _ImageArray = new ImageArray(Image, _SizeMode, this.rect.Size,Dithering, Inverted);
 
@@ -295,7 +295,7 @@ namespace CoreWidgets
 
             try
             {
-                lock ((Image))
+                lock (Image)
                 {
                     ImageAnimator.UpdateFrames();
                 }
@@ -457,7 +457,7 @@ namespace CoreWidgets
                     this.CalcValues();
                     // A higher value shortens the delay. For example, a value of 0.75 turns 100 ms
                     // into 25 ms. The loop then adds one extra frame for every 0.3 of the value.
-                    frametimedelay = (int)((double)frametimedelay * (1 - _normalizedValue));
+                    frametimedelay = (int)(frametimedelay * (1 - _normalizedValue));
                     while (_normalizedValue > 0d)
                     {
                         CurFrame += 1;

@@ -242,7 +242,7 @@ namespace CoreWidgets
           case direction.Horizontal:
             if (OrigSize.Width != 0)
             {
-              _x = (int)(((double)Elapsed.TotalMilliseconds) / (double)_Speed);
+              _x = (int)(Elapsed.TotalMilliseconds / _Speed);
               _x = _x % OrigSize.Width;
               _x = - _x;
             }
@@ -253,7 +253,7 @@ namespace CoreWidgets
           case direction.Vertical:
             if (OrigSize.Height != 0)
             {
-              _y = (int)(((double)Elapsed.TotalMilliseconds) / (double)_Speed);
+              _y = (int)(Elapsed.TotalMilliseconds / _Speed);
               _y = _y % OrigSize.Height;
               _y = - _y;
             }

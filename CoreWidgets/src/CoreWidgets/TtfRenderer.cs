@@ -584,20 +584,19 @@ namespace CoreWidgets
        
                 if (str == "")
                     return;
-                string sh = str;
 
                 sf.LineAlignment = v2s(_VAlignment);
-                Size size = gfx.MeasureString(sh, this._font).ToSize();
+                Size size = gfx.MeasureString(str, this._font).ToSize();
 
                 if (size.Width == 0)
                     return;
-                int x = (int)((TimeSpan)(DateTime.Now.Subtract(_ScrollStart))).TotalMilliseconds / (int)Math.Max(_ScrollSpeed, 1);
+                int x = (int)DateTime.Now.Subtract(_ScrollStart).TotalMilliseconds / (int)Math.Max(_ScrollSpeed, 1);
                 int offset = -((x * _ScrollDistance) % size.Width);// position
 
                 while (offset < this.Width)
                 {
                     RectangleF r2 = new RectangleF(offset, 0, this.Width * 20, this.Height);
-                    gfx.DrawString(sh, this._font, b, r2, sf);
+                    gfx.DrawString(str, this._font, b, r2, sf);
                     offset += size.Width;
                 }
             }
@@ -639,19 +638,18 @@ namespace CoreWidgets
        
             if (str == "")
                 return;
-            string sh = str;
 
             StringFormat sf = new StringFormat();
             sf.LineAlignment = v2s(_VAlignment);
-            Size size = gfx.MeasureString(sh, this._font).ToSize();
+            Size size = gfx.MeasureString(str, this._font).ToSize();
 
             if (size.Width == 0)
                 return;
-            int x = (int)((TimeSpan)(DateTime.Now.Subtract(_ScrollStart))).TotalMilliseconds / (int)_ScrollSpeed;
+            int x = (int)DateTime.Now.Subtract(_ScrollStart).TotalMilliseconds / (int)_ScrollSpeed;
             int offset = -((x * _ScrollDistance) % size.Width);// position
 
             RectangleF r2 = new RectangleF(0, 0, this.Width, this.Height);
-            gfx.DrawString(sh, this._font, b, r2, sf);
+            gfx.DrawString(str, this._font, b, r2, sf);
         }
         private void Render_Vertical()
         {
@@ -691,15 +689,14 @@ namespace CoreWidgets
                     return;
                 if (str.IndexOf("\n") == -1)
                     str += "\n";
-                string sh = str;
-                Size size3 = gfx.MeasureString(sh, this._font, this.Width).ToSize();
+                Size size3 = gfx.MeasureString(str, this._font, this.Width).ToSize();
 
-                Int32 y = -((int)((TimeSpan)(DateTime.Now.Subtract(_ScrollStart))).TotalMilliseconds / (int)Math.Max(_ScrollSpeed, 1)) % size3.Height; // position
+                Int32 y = -((int)DateTime.Now.Subtract(_ScrollStart).TotalMilliseconds / (int)Math.Max(_ScrollSpeed, 1)) % size3.Height; // position
             
                 while (y < this.Height)
                 {
                     Rectangle o = new Rectangle(0, y, this.Width, this.Height+100000);
-                    gfx.DrawString(sh, this._font, b, o, sf);
+                    gfx.DrawString(str, this._font, b, o, sf);
                     y += size3.Height;
                 }
             }
@@ -799,8 +796,7 @@ namespace CoreWidgets
 
                 // calculate current position of text based on time elapsed since scroll start
                 // divide by speed to get number of pixels to scroll
-				string sh = str;
-				Size size = gfx.MeasureString(sh, this._font).ToSize();
+				Size size = gfx.MeasureString(str, this._font).ToSize();
                 if (size.Width == 0)
                     return;
                 if (size.Width <= this.Width || _ScrollSpeed == 0)
@@ -812,32 +808,27 @@ namespace CoreWidgets
                 int chars = size.Width - this.Width;
                 int holdinterval = (int)(this._Hold/_ScrollSpeed);
                 int cycle = (holdinterval * 2) + (chars * 2);
-                int timeloc =
-                    (int)(
-                    (TimeSpan)(
-                        DateTime.Now.Subtract(_ScrollStart)
-                        )
-                    ).TotalMilliseconds / (int)_ScrollSpeed % cycle;
+                int timeloc = (int)DateTime.Now.Subtract(_ScrollStart).TotalMilliseconds / (int)_ScrollSpeed % cycle;
 
                 if (timeloc < holdinterval) // stay zeroed
                 {
-                    gfx.DrawString(sh, this._font, b, 0, 0);
+                    gfx.DrawString(str, this._font, b, 0, 0);
                     return;
                 }
                 if (timeloc < chars + holdinterval)
                 { // scrolling towards the end
                     timeloc = -(timeloc - holdinterval);
-                    gfx.DrawString(sh, this._font, b, timeloc, 0);
+                    gfx.DrawString(str, this._font, b, timeloc, 0);
                     return;
                 }
                 if (timeloc < chars + holdinterval + holdinterval)
                 {  // at end
                     timeloc = -chars;
-                    gfx.DrawString(sh, this._font, b, timeloc, 0);
+                    gfx.DrawString(str, this._font, b, timeloc, 0);
                     return;
                 }
                 timeloc = -chars + ((timeloc - holdinterval - holdinterval) - chars);
-                gfx.DrawString(sh, this._font, b, timeloc, 0);
+                gfx.DrawString(str, this._font, b, timeloc, 0);
             }
             finally
             {
@@ -854,7 +845,7 @@ namespace CoreWidgets
 			if (_Blink > 0)
 			{
 				TimeSpan t = DateTime.Now.Subtract(DateTime.MinValue);
-				long x = (long)(t.TotalMilliseconds / (double)_Blink);
+				long x = (long)(t.TotalMilliseconds / _Blink);
 				if ((x & 0x01) == 0x01)
 					render = false;
 			}

@@ -53,7 +53,7 @@ namespace CoreWidgets
 					//do the drawing in the smallest to largest order..
 					if ((double)_Distance[(int)_Order[k]] > (double)_Distance[(int)_Order[k+1]] )
 					{
-						int tmp=(int)(int)_Order[k];
+						int tmp=(int)_Order[k];
 						_Order[k]=_Order[k+1];
 						_Order[k+1]=tmp;
 						swapped=true;

@@ -258,7 +258,7 @@ namespace CoreWidgets
                 int sum = 0;
                 for (int j = 0; j < face.Length; j++)
                 {
-                    int index = (int)face[j];
+                    int index = face[j];
                     Point point = (Point)wf.Vectors2D[index];
                     pnts[j] = point;
                     // Each vertex adds 128 plus its lit dot product scaled by 128, so a fully lit

@@ -98,7 +98,7 @@ namespace Math3d
 		public Vector Rotate(double X, double Y, double Z)
 		{
 			// This is pi/180, so 90 degrees becomes about 1.5708 radians.
-			const double toradians = 0.017453292519943295;
+			const double toradians = Math.PI / 180;
 			double x = _x;
 			double y = _y;
 			double z = _z;

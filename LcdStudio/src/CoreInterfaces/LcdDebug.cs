@@ -10,11 +10,9 @@ namespace CoreInterfaces
 			{
 				try
 				{
-					AppSettingsReader a = new AppSettingsReader();
+					AppSettingsReader reader = new AppSettingsReader();
 					// Reads "LogDetails" from appSettings; a missing or invalid value gives 0.
-					int o = (int)a.GetValue("LogDetails",typeof(int));
-
-					return o;
+					return (int)reader.GetValue("LogDetails",typeof(int));
 				}
 				catch
 				{
