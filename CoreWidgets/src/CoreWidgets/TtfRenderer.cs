@@ -947,14 +947,14 @@ namespace CoreWidgets
 				{
 					if (provider.GetType().FullName == "System.Windows.Forms.PropertyGridInternal.PropertyDescriptorGridEntry")
 					{
-						AbstractWidget _tmp = (AbstractWidget)context.Instance;
+						AbstractWidget widget = (AbstractWidget)context.Instance;
 						UIListBox Box = new UIListBox(edSvc);
 
 						object data = null;
 						IDataService localds = (IDataService)ServiceManager.GetService(typeof(IDataService));
 						try
 						{
-							data = localds.GetValue(_tmp.DataItem).Value;
+							data = localds.GetValue(widget.DataItem).Value;
 						}
 						catch { }
 						Box.Items.Add("{0}");
